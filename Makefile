@@ -5,15 +5,24 @@ XVFB := xvfb-run -a -s "-screen 0 480x800x24"
 # The start commands use the display there is, or a virtual one the size of the device's screen.
 SCREEN := $(if $(DISPLAY),,$(XVFB))
 REG := mono stubs/DeviceRegistry/$(OUT)/DeviceRegistry.exe
+# The device's native libraries (stand-ins in stubs/native) are found through LD_LIBRARY_PATH.
+NATIVE := stubs/native/lib
+export LD_LIBRARY_PATH := $(CURDIR)/$(NATIVE)$(if $(LD_LIBRARY_PATH),:$(LD_LIBRARY_PATH))
 
-.PHONY: test build tstore tstore-client tstore-client-remove
+.PHONY: test build native tstore tstore-client tstore-client-remove lightweight
 
-test:
+test: native
 	dotnet build Product.slnx
 	$(XVFB) dotnet test Product.slnx --no-build
 
-build:
+build: native
 	dotnet build Product.slnx
+
+native: $(NATIVE)/libole32.so
+
+$(NATIVE)/lib%.so: stubs/native/%.c
+	mkdir -p $(NATIVE)
+	gcc -shared -fPIC -O2 -o $@ $< -lgdiplus
 
 # T store launcher: starts the installed client, or the device's downloader (stand-in at \windows\MySmart.exe).
 tstore: build
@@ -28,3 +37,7 @@ tstore-client: build
 tstore-client-remove: build
 	rm -rf "/Program Files/SHOPClient"
 	$(REG) delete HKLM 'Software\Apps\SKTelecom SHOPClient'
+
+# LightWeightComponent's demo form.
+lightweight: build
+	$(SCREEN) mono 003_LightWeightComponent/src/$(OUT)/LightWeightComponent.exe

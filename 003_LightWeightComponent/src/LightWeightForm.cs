@@ -42,6 +42,9 @@ namespace LightWeightComponent
         {
             Childs = new List<LightWeightControl>();
             BackColor = LightWeightConfiguration.Theme.BackgroundColor;
+            // A Windows Mobile form fills the screen's work area; a desktop form would not.
+            StartPosition = FormStartPosition.Manual;
+            Bounds = Screen.PrimaryScreen.WorkingArea;
         }
 
         protected override void OnLoad(EventArgs e)

@@ -52,9 +52,72 @@ static class Ui
         return texts;
     }
 
+    /// <summary>
+    /// Drops the pointer events of the virtual display (its pointer rests over the forms), so that
+    /// a test's own mouse events are the only ones.
+    /// </summary>
+    class NoPointer : IMessageFilter
+    {
+        public bool PreFilterMessage(ref Message m) { return m.Msg >= 0x200 && m.Msg <= 0x20E || m.Msg == 0x2A1 || m.Msg == 0x2A3; }
+    }
+
+    [ThreadStatic] static bool pointerFiltered;
+
+    static void FilterPointer()
+    {
+        if (!pointerFiltered) Application.AddMessageFilter(new NoPointer());
+        pointerFiltered = true;
+    }
+
+    /// <summary>Sends a mouse event to a form's own handler (OnMouseDown, OnMouseMove or OnMouseUp).</summary>
+    public static void Mouse(Control form, string handler, int x, int y)
+    {
+        FilterPointer();
+        form.GetType().GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { typeof(MouseEventArgs) }, null)
+            .Invoke(form, new object[] { new MouseEventArgs(MouseButtons.Left, 1, x, y, 0) });
+    }
+
+    /// <summary>A finger pressed and lifted at one point after holdMs.</summary>
+    public static void Tap(Control form, int x, int y, int holdMs = 50)
+    {
+        Mouse(form, "OnMouseDown", x, y);
+        Pause(holdMs);
+        Mouse(form, "OnMouseUp", x, y);
+    }
+
+    /// <summary>A finger pressed at one point, moved to another in steps stepMs apart, and lifted there.</summary>
+    public static void Drag(Control form, int x, int y, int toX, int toY, int steps = 10, int stepMs = 20)
+    {
+        Mouse(form, "OnMouseDown", x, y);
+        for (int i = 1; i <= steps; i++)
+        {
+            Pause(stepMs);
+            Mouse(form, "OnMouseMove", x + (toX - x) * i / steps, y + (toY - y) * i / steps);
+        }
+        Mouse(form, "OnMouseUp", toX, toY);
+    }
+
+    /// <summary>Lets the message loop run for ms.</summary>
+    public static void Pause(int ms)
+    {
+        WaitFor(() => false, ms);
+    }
+
+    /// <summary>A private or protected field of an object, by name, from its class or a base class.</summary>
+    public static T Field<T>(object obj, string name)
+    {
+        for (Type t = obj.GetType(); t != null; t = t.BaseType)
+        {
+            FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
+            if (f != null) return (T)f.GetValue(obj);
+        }
+        throw new MissingFieldException(obj.GetType().Name, name);
+    }
+
     /// <summary>Pumps the message loop until condition holds; false after timeoutMs.</summary>
     public static bool WaitFor(Func<bool> condition, int timeoutMs = 10000)
     {
+        FilterPointer();
         Stopwatch watch = Stopwatch.StartNew();
         while (!condition())
         {
