@@ -69,7 +69,7 @@ namespace Weather
         private void LoadConfiguration()
         {
             // P.E 가 있는 folder path
-            String Path = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\weather";
+            String Path = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\weather";
 
             XmlDocument configuration = new XmlDocument();
             FileInfo fInfo = null;
@@ -129,7 +129,7 @@ namespace Weather
         public void CreateConfiguration()
         {
             // P.E 가 있는 folder path
-            String Path = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\weather";
+            String Path = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\weather";
             XmlDocument configuration = new XmlDocument();
 
             try

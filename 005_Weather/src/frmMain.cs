@@ -2,10 +2,6 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
-using LightWeightComponent.Common;
-using LightWeightComponent.Core;
-using LightWeightComponent.Core.UI;
-using LightWeightComponent.Core.Caching;
 using System.Xml;
 using System.Net;
 using Microsoft.WindowsMobile.Status;
@@ -23,7 +19,7 @@ namespace Weather
         private int TempCenterY;
         private string WeatherSite = "http://www.google.com";
         private string WeatherAPI="http://www.calvenor.example/weather/";
-        private string AppPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+        private string AppPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
         private string message = "";
         private int exceptionCnt=0;
         private bool isFistFlag = true;
@@ -404,7 +400,6 @@ namespace Weather
         {
             if (isFistFlag)
             {
-                chkIntroCnt++;
                 // Run notice form
                 if (!_configValue.IsNoticeViewed)
                 {
@@ -424,6 +419,9 @@ namespace Weather
                         return;
                     }
                 }
+                // Counted once the notice is answered: Mono's ShowDialog disables this form, and
+                // the repaint that follows must not start the download behind the notice.
+                chkIntroCnt++;
             }
             else
             {
@@ -446,6 +444,7 @@ namespace Weather
                     message = "해외로밍 중에는 날씨정보를 수신할 수 없습니다.";
                     MessageBox.Show(message);
                     Application.Exit();
+                    return;
                 }
 
                 if (!isWifi)
