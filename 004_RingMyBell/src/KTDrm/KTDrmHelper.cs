@@ -122,7 +122,7 @@ namespace KTDrm
         /// </summary>
         public static bool checkAppInfoTest()
         {                        
-            string appFilePath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase) + 
+            string appFilePath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + 
                                 "\\" +
                                 Assembly.GetExecutingAssembly().GetName().Name +
                                 ".exe";
@@ -155,7 +155,7 @@ namespace KTDrm
         {
             if (drmInfo == null)
                 drmInfo = new DrmInfo();
-            drmInfo.appFilePath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase) +
+            drmInfo.appFilePath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) +
                                   "\\HyperTouch.exe";              
             drmInfo.appClassName = "HyperTouch";
             Version version = Assembly.GetExecutingAssembly().GetName().Version;

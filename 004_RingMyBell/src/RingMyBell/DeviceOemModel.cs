@@ -72,7 +72,7 @@ namespace RingMyBell
             new DeviceInfo("SCH-M495", Telecom.SKT, DeviceNick.OMNIA),
             new DeviceInfo("SCH-M495SS", Telecom.SKT, DeviceNick.OMNIA),
 
-            new DeviceInfo("SCH-710", Telecom.SKT, DeviceNick.OMNIA2),
+            new DeviceInfo("SCH-M710", Telecom.SKT, DeviceNick.OMNIA2),
             new DeviceInfo("SCH-M710SS", Telecom.SKT, DeviceNick.OMNIA2),
             new DeviceInfo("SCH-M715", Telecom.SKT, DeviceNick.OMNIA2),
             new DeviceInfo("SCH-M715SS", Telecom.SKT, DeviceNick.OMNIA2),

@@ -419,7 +419,7 @@ namespace RingMyBell
 					return;
 				}
 				string fullName = fi.FullName;
-				string dInfo = fi.DirectoryName;
+				string dInfo = fi.DirectoryName.Replace('/', '\\');
 				bool directoryChk = chkDirectroy(dInfo);
 				bool check =true;
 				// check is false only for a .pkg file already inside a ringtone folder.
@@ -472,7 +472,7 @@ namespace RingMyBell
 					// default.
 					if (MessageBox.Show(fi.Name + " 을 벨소리로 지정하시겠습니까?", "알림", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) == DialogResult.Yes)
 					{
-						Ringtone.setCurrentRingTone( fi.FullName);
+						Ringtone.setCurrentRingTone( fi.FullName.Replace('/', '\\'));
 						MessageBox.Show("벨소리 변경이 요청되었습니다. 반드시 변경여부를 실제로 확인해 주시기 바랍니다.");
 						Close();
 					}
@@ -514,7 +514,7 @@ namespace RingMyBell
 		public void processBell(int choiceNum, FileInfo fi, string company)
 		{
 			bool check =false;
-			string fullName = fi.FullName;
+			string fullName = fi.FullName.Replace('/', '\\');
 			int pos = fullName.LastIndexOf(".");
 			int sPos = fullName.LastIndexOf(@"\")+1;
 			string ePath="";
@@ -531,7 +531,7 @@ namespace RingMyBell
 			string fileName  = fullName.Substring(sPos, (pos-sPos));
 			dest = fileName;
 			string titleName = fullName.Substring(sPos,(fullName.Length-sPos));
-			string dInfo = fi.DirectoryName;
+			string dInfo = fi.DirectoryName.Replace('/', '\\');
 			check = chkDirectroy(dInfo);
 			string fileExtension = fi.Extension;	
 			string fileCheckName = "";

@@ -40,7 +40,7 @@ namespace RingMyBell
 
 			InitializeComponent();
 
-			string dInfo = fi.DirectoryName;
+			string dInfo = fi.DirectoryName.Replace('/', '\\');
 
 			flag 		 = chkDirectroy(dInfo);
 

@@ -40,7 +40,7 @@ namespace RingMyBell
 
             //RingTones are stored in HKCU\ControlPanel\Sounds\RingTone*
             RegistryKey RingToneKey = 
-                Registry.CurrentUser.OpenSubKey("\\ControlPanel\\Sounds\\RingTone0");
+                Registry.CurrentUser.OpenSubKey("ControlPanel\\Sounds\\RingTone0");
             // Returns null when the RingTone0 key or its Sound value is absent.
             if (RingToneKey == null) return null;
             val = (string)RingToneKey.GetValue(sound);
@@ -53,7 +53,7 @@ namespace RingMyBell
             const string sound = "Sound";
             //RingTones are stored in HKCU\ControlPanel\Sounds\RingTone*
             RegistryKey RingToneKey = 
-                Registry.CurrentUser.OpenSubKey("\\ControlPanel\\Sounds\\RingTone0", true);
+                Registry.CurrentUser.OpenSubKey("ControlPanel\\Sounds\\RingTone0", true);
             // Only RingTone0 is changed. If that key is missing, the call does nothing and reports
             // nothing.
             if (RingToneKey == null)

@@ -33,7 +33,7 @@ namespace RingMyBell
 		/// <summary>
 		/// The config folder sits beside the executable in a ringmybell subfolder.
 		/// </summary>
-		private string appPath = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\ringmybell";
+		private string appPath = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\ringmybell";
 		public string regxmlVal = "";
 		private string CurBell;
 		private System.Drawing.Font fntMain;
