@@ -9,9 +9,9 @@ namespace LightWeightComponent
     /// </summary>
     public class LightWeightViewController : LightWeightControl
     {
-        private LightWeightControl _activeView;
+        private LightWeightView _activeView;
         // The view that took the press keeps the move and the release.
-        private LightWeightControl _pressedView;
+        private LightWeightView _pressedView;
 
         public LightWeightViewController()
         {
@@ -23,12 +23,12 @@ namespace LightWeightComponent
             Height = r.Height;
         }
 
-        public LightWeightControl ActiveView
+        public LightWeightView ActiveView
         {
             get { return _activeView; }
         }
 
-        public void AddView(LightWeightControl view)
+        public void AddView(LightWeightView view)
         {
             Add(view);
             if (_activeView == null)
@@ -37,7 +37,7 @@ namespace LightWeightComponent
             }
         }
 
-        public void ReplaceActiveView(LightWeightControl view)
+        public void ReplaceActiveView(LightWeightView view)
         {
             ReplaceActiveView(view, false);
         }
@@ -46,9 +46,9 @@ namespace LightWeightComponent
         /// Makes view the active one. Going back (back true) drops the view that is left, which
         /// was added for the way forward.
         /// </summary>
-        public void ReplaceActiveView(LightWeightControl view, bool back)
+        public void ReplaceActiveView(LightWeightView view, bool back)
         {
-            LightWeightControl left = _activeView;
+            LightWeightView left = _activeView;
             _activeView = view;
             if (back && left != null && left != view)
             {
@@ -83,7 +83,7 @@ namespace LightWeightComponent
 
         protected override void OnMouseUp(object obj, MouseEventArgs e)
         {
-            LightWeightControl view = _pressedView;
+            LightWeightView view = _pressedView;
             _pressedView = null;
             if (view == null)
                 return;

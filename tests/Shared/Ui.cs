@@ -28,9 +28,10 @@ static class Ui
 
     /// <summary>
     /// Runs action while a timer answers every message box it shows: answer picks the button
-    /// (null closes the box as Cancel/OK). Returns the texts of the boxes in order.
+    /// (null closes the box as Cancel/OK). After the action it waits for expected boxes in all.
+    /// Returns the texts of the boxes in order.
     /// </summary>
-    public static List<string> AnswerMessages(Action action, Func<string, DialogResult?> answer = null)
+    public static List<string> AnswerMessages(Action action, Func<string, DialogResult?> answer = null, int expected = 0)
     {
         var texts = new List<string>();
         var timer = new Timer { Interval = 100 };
@@ -47,7 +48,11 @@ static class Ui
             }
         };
         timer.Start();
-        try { action(); }
+        try
+        {
+            action();
+            WaitFor(() => texts.Count >= expected);
+        }
         finally { timer.Stop(); timer.Dispose(); }
         return texts;
     }
@@ -112,6 +117,23 @@ static class Ui
             if (f != null) return (T)f.GetValue(obj);
         }
         throw new MissingFieldException(obj.GetType().Name, name);
+    }
+
+    /// <summary>
+    /// Runs act once, from the message loop that is running then (a modal dialog's too), as soon
+    /// as ready holds.
+    /// </summary>
+    public static void When(Func<bool> ready, Action act)
+    {
+        var timer = new Timer { Interval = 100 };
+        timer.Tick += delegate
+        {
+            if (!ready()) return;
+            timer.Stop();
+            timer.Dispose();
+            act();
+        };
+        timer.Start();
     }
 
     /// <summary>Pumps the message loop until condition holds; false after timeoutMs.</summary>

@@ -49,9 +49,8 @@ public class LauncherTests : IDisposable
     [Fact]
     public void T2_MissingClientIsDownloadedThroughMySmart()
     {
-        bool madeWindows = !Directory.Exists("/windows");
-        Directory.CreateDirectory("/windows");
-        File.Copy(hostProgram, "/windows/MySmart.exe", true);
+        var made = DeviceRoot.MakeWindows();
+        File.Copy(hostProgram, "/Windows/MySmart.exe", true);
         try
         {
             var messages = Ui.AnswerMessages(() => Ui.RunMain("Tstore", "Tstore.Program"));
@@ -61,8 +60,8 @@ public class LauncherTests : IDisposable
         }
         finally
         {
-            File.Delete("/windows/MySmart.exe");
-            if (madeWindows) Directory.Delete("/windows");
+            File.Delete("/Windows/MySmart.exe");
+            DeviceRoot.Remove(made);
         }
     }
 }

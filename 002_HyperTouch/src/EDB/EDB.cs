@@ -14,13 +14,14 @@ namespace EDB
 	/// </summary>
 	class Native
 	{
-		[DllImport("coredll.dll")]
+		// Unicode, as the device passes strings: the volume's name is written into the string itself.
+		[DllImport("coredll.dll", CharSet = CharSet.Unicode)]
 		public static extern bool CeEnumDBVolumes(ref Guid pguid, string name, int dwSize);
 
 		[DllImport("coredll.dll")]
 		public static extern IntPtr CeCreateSession(ref Guid pguid);
 
-		[DllImport("coredll.dll")]
+		[DllImport("coredll.dll", CharSet = CharSet.Unicode)]
 		public static extern IntPtr CeOpenDatabaseInSession(
 			IntPtr lSession,
 			ref Guid ceguid,

@@ -322,8 +322,9 @@ namespace HyperTouch
 		int PhysicalHeight = Screen.PrimaryScreen.WorkingArea.Height;
 		int rightContentDrawingOffsetX = (Screen.PrimaryScreen.Bounds.Width - rightContentWidth);
 
-		public string WorkingDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
-		public string StartMenuDirectory = Environment.GetFolderPath(Environment.SpecialFolder.StartMenu);
+		public string WorkingDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+		// The device's Start Menu (Mono names none): under MONO_IOMAP it lies at this machine's root.
+		public string StartMenuDirectory = @"\Windows\시작 메뉴";
 		public string ItemConfigurationXML = "config.xml";
 		public int itemDimensionX = 4;
 		public int itemDimensionY = 5;
@@ -477,7 +478,7 @@ namespace HyperTouch
 			Configuration.UseBackgroundImage = false;
 			if (Configuration.BackgroundImage == "wallpaper")
 			{
-				Microsoft.Win32.RegistryKey rkHome = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"\Software\Microsoft\Today");
+				Microsoft.Win32.RegistryKey rkHome = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Today");
 				if (rkHome != null)
 				{
 					string val = null;
@@ -1236,7 +1237,7 @@ namespace HyperTouch
 		private int getUnreadSmsCount()
 		{
 			int val = 0;
-			Microsoft.Win32.RegistryKey regKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"\System\State\Messages\SMS\Unread");
+			Microsoft.Win32.RegistryKey regKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"System\State\Messages\SMS\Unread");
 			if (regKey != null)
 			{
 				if (regKey.GetValue("Count") != null)
@@ -1245,7 +1246,7 @@ namespace HyperTouch
 				}
 				regKey.Close();
 			}
-			regKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"\System\State\Messages\MMS\Unread");
+			regKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"System\State\Messages\MMS\Unread");
 			if (regKey != null)
 			{
 				if (regKey.GetValue("Count") != null)
@@ -1265,7 +1266,7 @@ namespace HyperTouch
 		{
 
 			int val = 0;
-			Microsoft.Win32.RegistryKey regKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"\System\State\Messages\EmailClient\Unread");
+			Microsoft.Win32.RegistryKey regKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"System\State\Messages\EmailClient\Unread");
 			if (regKey != null)
 			{
 				if (regKey.GetValue("Count") != null)
@@ -1285,7 +1286,7 @@ namespace HyperTouch
 		{
 			int val = 0;
 			byte[] oids = null;
-			Microsoft.Win32.RegistryKey regKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"\System\State\Appointments\List");
+			Microsoft.Win32.RegistryKey regKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"System\State\Appointments\List");
 			if (regKey != null)
 			{
 				if (regKey.GetValue("Count") != null)
@@ -1633,8 +1634,12 @@ namespace HyperTouch
 				bmGrayCircle = new Bitmap(stream);
 			}
 			using (Stream stream = Assembly.GetExecutingAssembly().GetManifestResourceStream("HyperTouch.images.480x800.jpg"))
+			using (Bitmap jpeg = new Bitmap(stream))
 			{
-				bmVirtual = new Bitmap(stream);
+				// Only a 32 bpp RGB bitmap locked in its own format hands out its own pixels, so the
+				// Graphics drawing that OnPaint does while it is locked stays.
+				bmVirtual = new Bitmap(jpeg.Width, jpeg.Height, System.Drawing.Imaging.PixelFormat.Format32bppRgb);
+				using (Graphics g = Graphics.FromImage(bmVirtual)) g.DrawImage(jpeg, 0, 0);
 			}
 			hBmVirtual = bmVirtual.GetHbitmap();
 			using (Stream stream = Assembly.GetExecutingAssembly().GetManifestResourceStream("HyperTouch.images.gear.png"))
@@ -1645,6 +1650,7 @@ namespace HyperTouch
 			{
 
 				bmLeftText = new Bitmap(stream);
+				stream.Position = 0;
 				bmRightText = new Bitmap(stream);
 			}
 			using (Stream stream = Assembly.GetExecutingAssembly().GetManifestResourceStream("HyperTouch.images.90x90.jpg"))
@@ -1659,7 +1665,7 @@ namespace HyperTouch
 			{
 				icoBookmark = new Icon(stream);
 			}
-			bmPinnedBG = new Bitmap(WorkingDirectory + "\\images\\pattern01.png");
+			bmPinnedBG = new Bitmap(WorkingDirectory + "/images/pattern01.png");
 			if (Configuration.UseBackgroundImage)
 			{
 				loadWallpaper();
@@ -1824,7 +1830,7 @@ namespace HyperTouch
 				_FPS = string.Format("fps : {0:0.00}", 1000.0 / interval);
 			}
 			Graphics v = Graphics.FromImage(bmVirtual);
-			System.Drawing.Imaging.BitmapData pixDst = bmVirtual.LockBits(new Rectangle(0, 0, bmVirtual.Width, bmVirtual.Height), System.Drawing.Imaging.ImageLockMode.ReadWrite, System.Drawing.Imaging.PixelFormat.Format16bppRgb565);
+			System.Drawing.Imaging.BitmapData pixDst = bmVirtual.LockBits(new Rectangle(0, 0, bmVirtual.Width, bmVirtual.Height), System.Drawing.Imaging.ImageLockMode.ReadWrite, System.Drawing.Imaging.PixelFormat.Format32bppRgb);
 			if (Configuration.UseBackgroundImage)
 			{
 				v.DrawImage(bmBackground, (rightContentWidth - bmBackground.Width) / 2, -TopBitmapMargin);
@@ -2101,7 +2107,7 @@ namespace HyperTouch
 		}
 		private void loadOptions()
 		{
-			string dir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+			string dir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 			XmlDocument xdoc = new XmlDocument();
 			try
 			{
@@ -2158,7 +2164,7 @@ namespace HyperTouch
 
 		public void saveOptions()
 		{
-			string dir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+			string dir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 			XmlDocument xdoc = new XmlDocument();
 			try
 			{

@@ -431,7 +431,7 @@ namespace HyperTouch
 			}
 			else if (itm.name.ToLower() == "t store" && itm.fullname.ToLower() == "hypertouch")
 			{
-				textToRun = @"""" + System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + @"\" + itm.path + @"""";
+				textToRun = @"""" + System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + @"\" + itm.path + @"""";
 			}
 			try
 			{
@@ -476,6 +476,8 @@ namespace HyperTouch
 					}
 					isArmSuccess = true;
 				}
+				// The device's shell takes a quoted file name; Process.Start here wants it bare.
+				psi.FileName = psi.FileName.Trim('"');
 				_currentProcess = Process.Start(psi);
 				Thread _thread = new Thread(new ThreadStart(WaitProcess));
 				_ThreadQueue.Add(_thread);

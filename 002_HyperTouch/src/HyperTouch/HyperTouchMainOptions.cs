@@ -66,7 +66,7 @@ namespace HyperTouch
 		}
 		public void loadItems()
 		{
-			string dir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+			string dir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 			XmlDocument xdoc = new XmlDocument();
 			bool success = false;
 			XmlReader xReader = null;
@@ -161,7 +161,7 @@ namespace HyperTouch
 					}
 
 					// 하이퍼터치 자신은 제외.
-                    if (execPath.ToLower() == "\"" + WorkingDirectory.ToLower() + "\\hypertouch.exe\"")
+                    if (execPath.ToLower() == "\"" + Path.Combine(WorkingDirectory, "hypertouch.exe").ToLower() + "\"")
                         continue;
 
 					string displayName = IconHelper.Utils.GetDisplayName(f2.FullName);
@@ -193,7 +193,7 @@ namespace HyperTouch
 
 		public void makeItems()
 		{
-			string dir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+			string dir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 			XmlDocument xdoc = new XmlDocument();
 			setupItem("3", "Options", "hypertouch", "1", "", "0", "1");
             exploreDirectory(new DirectoryInfo(WorkingDirectory));
@@ -298,7 +298,7 @@ namespace HyperTouch
 				XmlElement root = xdoc.CreateElement("Apps");
 				xdoc.AppendChild(root);
 				sysncConfigRecursive(root, xdoc);
-				string dir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+				string dir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 				try
 				{
 					XmlWriter xw = XmlWriter.Create(dir + "\\" + ItemConfigurationXML);
@@ -368,22 +368,25 @@ namespace HyperTouch
 			bool renderCustomImage = false;
 			if (i.image.Length > 0)
 			{
+                // GDI+ refuses Graphics drawing while the DC is out, so it is given back meanwhile.
+                g.ReleaseHdc(hdc);
                 try
                 {
-                    using (Bitmap bm = new Bitmap(i.image))
+                    using (Bitmap bm = new Bitmap(i.image.Replace('\\', '/')))
                         g.DrawImage(bm, 0, 0, new Rectangle((bm.Width - 90) / 2, (bm.Height - 90) / 2, 90, 90), GraphicsUnit.Pixel);
                     renderCustomImage = true;
                 }
                 catch (Exception e)
                 {
                 }
+                hdc = g.GetHdc();
 			}
 
 			bool renderedFlag = false;
 			if (i.fullname.Length > (StartMenuDirectory + @"\프로그램").Length && !renderCustomImage)
 			{
 				string programText = i.fullname.Substring((StartMenuDirectory + @"\프로그램").Length);
-				Microsoft.Win32.RegistryKey rk = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"\Security\Shell\StartInfo\Start" + programText);
+				Microsoft.Win32.RegistryKey rk = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"Security\Shell\StartInfo\Start" + programText);
 				if (rk != null)
 				{
 					string sz = (string)rk.GetValue("Icon");
@@ -452,7 +455,9 @@ namespace HyperTouch
                 }
                 if (i.icn != null)
                 {
+                    g.ReleaseHdc(hdc);
                     g.DrawIcon(i.icn, (bmRenderIcon.Width - i.icn.Width) / 2, (bmRenderIcon.Height - i.icn.Height) / 2);
+                    hdc = g.GetHdc();
                     IconHelper.WinApi.DestroyIcon(i.icn.Handle);
                     i.icn.Dispose();
                     i.icn = null;

@@ -197,7 +197,7 @@ namespace HyperTouch
         /// </summary>
         void loadItems()
         {
-            if (ItemAddType == ItemType.launcher)
+            if (ItemAddType == ItemType.executable)
             {
                 items[0] = new item();
                 if (File.Exists(parent.WorkingDirectory + "\\images\\named_icons\\options.png"))
@@ -208,7 +208,7 @@ namespace HyperTouch
                 }
                 else
                 {
-                    items[0].Icn = Utils.GetFileIcon(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase);
+                    items[0].Icn = Utils.GetFileIcon(System.Reflection.Assembly.GetExecutingAssembly().Location);
                 }
                 items[0].Name = "Options";
                 items[0].FullName = "hypertouch";
@@ -219,7 +219,7 @@ namespace HyperTouch
 
                 DirectoryInfo current = new DirectoryInfo(parent.WorkingDirectory);
                 exploreDirectory(current);
-                current = new DirectoryInfo(System.Environment.GetFolderPath(System.Environment.SpecialFolder.StartMenu));
+                current = new DirectoryInfo(parent.StartMenuDirectory);
                 exploreDirectory(current);
             }
             else if (ItemAddType == ItemType.contact)
@@ -315,7 +315,7 @@ namespace HyperTouch
                 if (items[i].Selected)
                     gTemp.FillRectangle(brsBack, 0, interval + 20, 480, 50);
 
-                if (ItemAddType == ItemType.launcher)
+                if (ItemAddType == ItemType.executable)
                 {
                     if (items[i].Icn != null)
                         gTemp.DrawIcon(items[i].Icn, 5, interval + 10);
@@ -370,7 +370,7 @@ namespace HyperTouch
             items[programIndex].FullName = FullName;
             items[programIndex].ExecPath = exePath;
             items[programIndex].Y = programIndex;
-            if ( ItemAddType == ItemType.launcher)
+            if ( ItemAddType == ItemType.executable)
             {
                 items[programIndex].Icn = Utils.GetFileIcon(FullName);
             }
@@ -473,7 +473,7 @@ namespace HyperTouch
                 {
                     file = f;
                     string name = null, execPath = null;
-                    if (ItemAddType == ItemType.launcher)
+                    if (ItemAddType == ItemType.executable)
                     {
                         // Only .lnk and .exe files are accepted, compared case-insensitively, and
                         // hidden files are skipped.
@@ -516,7 +516,7 @@ namespace HyperTouch
 
                         // Keeps the launcher's own executable in the working directory out of the
                         // list.
-                        if (execPath.ToLower() == "\"" + parent.WorkingDirectory.ToLower() + "\\hypertouch.exe\"")
+                        if (execPath.ToLower() == "\"" + Path.Combine(parent.WorkingDirectory, "hypertouch.exe").ToLower() + "\"")
                             continue;
 
                         name = Utils.GetDisplayName(f.FullName);
@@ -698,7 +698,7 @@ namespace HyperTouch
                                 if (!Directory.Exists(parent.WorkingDirectory + "\\images\\contacts"))
                                     Directory.CreateDirectory(parent.WorkingDirectory + "\\images\\contacts");
 
-                                bitmap.Save(imageFullpath, ImageFormat.Jpeg);
+                                bitmap.Save(imageFullpath.Replace('\\', '/'), ImageFormat.Jpeg);
 
                             }
                             stream.Close();
@@ -814,7 +814,7 @@ namespace HyperTouch
                                     if (!Directory.Exists(parent.WorkingDirectory + "\\images\\contacts"))
                                         Directory.CreateDirectory(parent.WorkingDirectory + "\\images\\contacts");
 
-                                    bitmap.Save(imageFullpath, ImageFormat.Jpeg);
+                                    bitmap.Save(imageFullpath.Replace('\\', '/'), ImageFormat.Jpeg);
 
                                 }
                                 stream.Close();

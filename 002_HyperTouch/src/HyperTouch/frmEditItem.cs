@@ -153,13 +153,13 @@ namespace HyperTouch
         {
             if (sender == btnRemoveIcon)
             {
-                itm.image = null;
+                itm.image = "";
             }
 
             if (sender == btnChangeIcon)
             {
                 // The icon folder is resolved relative to the executing assembly's location.
-                string path = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase);
+                string path = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
 
                 using (FileDialog fd = new FileDialog(path + "\\images\\named_icons"))
                 {

@@ -1169,7 +1169,7 @@ namespace HyperTouch
                         {
                             // The target path is quoted so that an install directory with spaces
                             // still starts.
-                            ShortcutHelper.SHCreateShortcut(Environment.GetFolderPath(Environment.SpecialFolder.Startup) + "\\HyperTouch.lnk", "\"" + Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\HyperTouch.exe\"");
+                            ShortcutHelper.SHCreateShortcut(Environment.GetFolderPath(Environment.SpecialFolder.Startup) + "\\HyperTouch.lnk", "\"" + Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\HyperTouch.exe\"");
                         }
                         catch (Exception e)
                         {

@@ -148,7 +148,7 @@ namespace KTDrm
 
         public static bool checkAppInfoTest()
         {
-            string appFilePath = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase)
+            string appFilePath = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location)
                             + @"\" + System.Reflection.Assembly.GetExecutingAssembly().GetName().Name + ".exe";
             Init();
             IntPtr p = SetAppInfo(appFilePath, true);
@@ -175,7 +175,7 @@ namespace KTDrm
             {
                 drmInfo = new DrmInfo();
             }
-            drmInfo.appFilePath = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase)
+            drmInfo.appFilePath = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location)
                             + @"\" + System.Reflection.Assembly.GetExecutingAssembly().GetName().Name + ".exe";
             drmInfo.appClassName = System.Reflection.Assembly.GetExecutingAssembly().GetName().Name;
             Version ver = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version;

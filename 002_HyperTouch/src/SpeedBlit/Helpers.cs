@@ -5,6 +5,10 @@ using System.Drawing.Imaging;
 
 namespace SpeedBlit
 {
+    /// <summary>
+    /// Blits through SpeedBlitDll on bitmaps locked as 32 bpp RGB, the format the library works in
+    /// here (libgdiplus cannot lock 16 bpp RGB565).
+    /// </summary>
     class Helpers
     {
 	#region Constants
@@ -234,7 +238,7 @@ namespace SpeedBlit
             BitmapData data2 = src.LockBits(new Rectangle(0, 0, 
 			src.Width, src.Height),
 			ImageLockMode.ReadOnly, 
-			PixelFormat.Format16bppRgb565);
+			PixelFormat.Format32bppRgb);
 
             Blit(dst, data2, x, y );
 
@@ -246,7 +250,7 @@ namespace SpeedBlit
             BitmapData data2 = dst.LockBits(new Rectangle(0, 0, 
 			dst.Width, dst.Height),
 			ImageLockMode.ReadWrite,
-			PixelFormat.Format16bppRgb565);
+			PixelFormat.Format32bppRgb);
 
             Blit(data2, src, x, y);
 
@@ -269,7 +273,7 @@ namespace SpeedBlit
             BitmapData data2 = src.LockBits(new Rectangle(0, 0,
                     src.Width, src.Height),
                     ImageLockMode.ReadOnly,
-                    PixelFormat.Format16bppRgb565);
+                    PixelFormat.Format32bppRgb);
 
             RoundBlit(dst, data2, x, y);
 
@@ -281,7 +285,7 @@ namespace SpeedBlit
             BitmapData data2 = dst.LockBits(new Rectangle(0, 0,
                     dst.Width, dst.Height),
                     ImageLockMode.ReadWrite,
-                    PixelFormat.Format16bppRgb565);
+                    PixelFormat.Format32bppRgb);
 
             RoundBlit(data2, src, x, y);
 
@@ -307,7 +311,7 @@ namespace SpeedBlit
             BitmapData data2 = dst.LockBits(new Rectangle(0, 0, 
 			dst.Width, dst.Height),
 			ImageLockMode.ReadWrite,
-			PixelFormat.Format16bppRgb565);
+			PixelFormat.Format32bppRgb);
 
             ProcessBitmapDataDarken(data2.Scan0, dst.Width, dst.Height, data2.Stride,
                 r, g, b, width, height, x, y);

@@ -1,0 +1,65 @@
+// The device's state that HyperTouch reads and watches: counts of missed calls and unread
+// messages (none on a new handset), and SystemState instances that raise Changed when the
+// property they watch is set.
+using System;
+using System.Collections.Generic;
+
+namespace Microsoft.WindowsMobile.Status
+{
+    public class ChangeEventArgs : EventArgs
+    {
+        public ChangeEventArgs(object newValue) { NewValue = newValue; }
+
+        public object NewValue { get; private set; }
+    }
+
+    public delegate void ChangeEventHandler(object sender, ChangeEventArgs args);
+
+    public sealed partial class SystemState
+    {
+        static readonly List<WeakReference> watchers = new List<WeakReference>();
+        readonly SystemProperty property;
+
+        /// <summary>Watches one property of the device's state.</summary>
+        public SystemState(SystemProperty property)
+        {
+            this.property = property;
+            lock (watchers) watchers.Add(new WeakReference(this));
+        }
+
+        public event ChangeEventHandler Changed;
+
+        static void Notify(SystemProperty property, object value)
+        {
+            var changed = new List<SystemState>();
+            lock (watchers)
+            {
+                watchers.RemoveAll(w => !w.IsAlive);
+                foreach (WeakReference w in watchers)
+                {
+                    var state = (SystemState)w.Target;
+                    if (state != null && state.property == property) changed.Add(state);
+                }
+            }
+            foreach (SystemState state in changed)
+            {
+                ChangeEventHandler handler = state.Changed;
+                if (handler != null) handler(state, new ChangeEventArgs(value));
+            }
+        }
+
+        static int Count(SystemProperty property)
+        {
+            lock (device)
+            {
+                object value;
+                return device.TryGetValue(property, out value) ? (int)value : 0;
+            }
+        }
+
+        public static int PhoneMissedCalls { get { return Count(SystemProperty.PhoneMissedCalls); } }
+        public static int MessagingSmsUnread { get { return Count(SystemProperty.MessagingSmsUnread); } }
+        public static int MessagingMmsUnread { get { return Count(SystemProperty.MessagingMmsUnread); } }
+        public static int MessagingTotalEmailUnread { get { return Count(SystemProperty.MessagingTotalEmailUnread); } }
+    }
+}
