@@ -59,16 +59,19 @@ ringmybell: build device-root
 	[ -e /Windows/Ringtone.wma ] || head -c 48000 /dev/zero > /Windows/Ringtone.wma
 	$(SCREEN) mono 004_RingMyBell/src/$(OUT)/RingMyBell.exe
 
-# HyperTouch, on the device's Start Menu: shortcuts to its phone, call log and messaging programs
-# (host program stand-ins in \Windows, where the device also finds the SMS composer). It runs from
-# \Windows, where the device finds a program named without a folder.
+# HyperTouch. The device's programs that it starts are host program stand-ins in \Windows: the
+# phone, call log and messaging programs (with Start Menu shortcuts), the SMS composer, the settings
+# programs and the help viewer (Mono opens help with MONO_HELP_VIEWER). It runs from \Windows, where
+# the device finds a program named without a folder. TODAY=1 starts it as an item of the Today screen.
 hypertouch: build device-root
 	mkdir -p "/Windows/시작 메뉴/프로그램"
+	for n in cprog calllog mmsc mmsdummy setting_wifi setting_bt setting_a ctlpnl wrlsmgr peghelp; do \
+	  cp stubs/HostProgram/$(OUT)/HostProgram.exe /Windows/$$n.exe; done
 	for p in cprog:전화 calllog:통화기록 mmsc:문자; do \
-	  n=$${p%%:*}; t='"\Windows\'$$n'.exe"'; cp stubs/HostProgram/$(OUT)/HostProgram.exe /Windows/$$n.exe; \
-	  printf '%s#%s' $${#t} "$$t" > "/Windows/시작 메뉴/프로그램/$${p#*:}.lnk"; done
-	cp stubs/HostProgram/$(OUT)/HostProgram.exe /Windows/mmsdummy.exe
-	cd /Windows && $(SCREEN) mono $(CURDIR)/002_HyperTouch/src/$(OUT)/HyperTouch.exe
+	  t='"\Windows\'$${p%%:*}'.exe"'; printf '%s#%s' $${#t} "$$t" > "/Windows/시작 메뉴/프로그램/$${p#*:}.lnk"; done
+	$(REG) delete HKLM 'Software\Microsoft\Today\Items\HyperTouch'
+	$(if $(TODAY),$(REG) set HKLM 'Software\Microsoft\Today\Items\HyperTouch' Enabled int:1 && $(REG) set HKLM 'Software\Microsoft\Today\Items\HyperTouch' NativeHandle int:1)
+	cd /Windows && MONO_HELP_VIEWER=/Windows/peghelp.exe $(SCREEN) mono $(CURDIR)/002_HyperTouch/src/$(OUT)/HyperTouch.exe
 
 # Weather viewer, with the weather and icon server stand-in on 127.0.0.1:$(WEATHER_PORT) as its
 # HTTP proxy while it runs.

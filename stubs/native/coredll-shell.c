@@ -101,10 +101,18 @@ int DestroyIcon(void *hicon)
     return 0;
 }
 
-/* The GDI objects Mono hands out here (Bitmap.GetHbitmap) are libgdiplus images. */
+/* The GDI objects Mono hands out here (Bitmap.GetHbitmap) are libgdiplus images. One that is
+ * already deleted is refused, as GDI refuses a handle that is no longer valid. */
 int DeleteObject(void *object)
 {
-    return object && GdipDisposeImage(object) == 0;
+    static void *deleted[64];
+    static unsigned next;
+    unsigned i;
+    if (!object) return 0;
+    for (i = 0; i < sizeof(deleted) / sizeof(deleted[0]); i++)
+        if (deleted[i] == object) return 0;
+    deleted[next++ % (sizeof(deleted) / sizeof(deleted[0]))] = object;
+    return GdipDisposeImage(object) == 0;
 }
 
 /* UTF-16 (the Basic Multilingual Plane) to UTF-8, and back. */

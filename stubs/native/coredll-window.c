@@ -1,8 +1,10 @@
 /* Stand-in for the device's window calls in coredll that HyperTouch makes, over this machine's X
- * display (a window handle of Mono's is an X window inside its top-level frame). The foreground
- * window is the topmost mapped top-level window; SetForegroundWindow and showing raise one,
- * minimizing lowers it below the others and hiding unmaps it. The device's shell keeps a taskbar,
- * "HHTaskBar": this screen has no room for it, so it is a window of no height at the top. */
+ * display. A window handle of Mono's is an X window inside the one the window manager manages. The
+ * foreground (active) window is the window manager's active one (_NET_ACTIVE_WINDOW), or without a
+ * window manager the topmost mapped window. SetForegroundWindow and showing activate a window;
+ * hiding and minimizing unmap it (the device shows its Today screen in its place). The device's shell keeps a taskbar, "HHTaskBar":
+ * this screen has no room for it, so it is a window of no height at the top. */
+#include <X11/Xatom.h>
 #include <X11/Xlib.h>
 #include <X11/Xutil.h>
 #include <stdint.h>
@@ -21,30 +23,58 @@ static Display *display(void)
     return d;
 }
 
-/* The top-level window (a child of the root) that holds w, or 0. */
-static Window top_level(Display *d, Window w)
+/* A window may be gone by the time it is asked about: while a call runs, X errors are ignored
+ * (and then the previous handler, Mono's, is put back). */
+static int ignore(Display *d, XErrorEvent *e) { (void)d; (void)e; return 0; }
+static int (*previous)(Display *, XErrorEvent *);
+static Display *begin(void)
+{
+    Display *d = display();
+    if (d) previous = XSetErrorHandler(ignore);
+    return d;
+}
+static void end(Display *d)
+{
+    if (!d) return;
+    XSync(d, False);
+    XSetErrorHandler(previous);
+}
+
+static Window parent_of(Display *d, Window w)
 {
     Window root, parent, *children;
     unsigned int n;
-    while (w) {
-        if (!XQueryTree(d, w, &root, &parent, &children, &n)) return 0;
-        if (children) XFree(children);
-        if (parent == root) return w;
-        w = parent;
-    }
-    return 0;
+    if (!XQueryTree(d, w, &root, &parent, &children, &n)) return 0;
+    if (children) XFree(children);
+    return parent == root ? 0 : parent;
 }
 
-/* The window that Mono hands out for a top-level one: its first child, or itself. */
-static Window client(Display *d, Window top)
+/* The window the window manager manages that holds w (it has WM_STATE), else w's top-level one. */
+static Window managed(Display *d, Window w)
 {
-    Window root, parent, *children, w = top;
+    Atom state = XInternAtom(d, "WM_STATE", False), type;
+    Window top = w, up;
+    int format;
+    unsigned long n, after;
+    unsigned char *data;
+    for (up = w; up; up = parent_of(d, up)) {
+        if (XGetWindowProperty(d, up, state, 0, 0, False, AnyPropertyType, &type, &format, &n, &after, &data) == Success && data) XFree(data);
+        if (type != None) return up;
+        top = up;
+    }
+    return top;
+}
+
+/* The window that Mono hands out for a managed one: its first child, or itself. */
+static Window client(Display *d, Window w)
+{
+    Window root, parent, *children, c = w;
     unsigned int n;
-    if (XQueryTree(d, top, &root, &parent, &children, &n) && children) {
-        if (n) w = children[0];
+    if (XQueryTree(d, w, &root, &parent, &children, &n) && children) {
+        if (n) c = children[0];
         XFree(children);
     }
-    return w;
+    return c;
 }
 
 Window GetDesktopWindow(void)
@@ -53,14 +83,25 @@ Window GetDesktopWindow(void)
     return d ? DefaultRootWindow(d) : 0;
 }
 
-Window GetActiveWindow(void)
+static Window active_window(void)
 {
     Display *d = display();
     Window root, parent, *children, active = 0;
-    unsigned int n, i;
+    Atom type;
+    int format;
+    unsigned long n, after;
+    unsigned char *data = NULL;
+    unsigned int count, i;
     XWindowAttributes a;
-    if (!d || !XQueryTree(d, DefaultRootWindow(d), &root, &parent, &children, &n)) return 0;
-    for (i = n; i-- > 0 && !active;) {
+    if (!d) return 0;
+    if (XGetWindowProperty(d, DefaultRootWindow(d), XInternAtom(d, "_NET_ACTIVE_WINDOW", False), 0, 1, False, XA_WINDOW,
+                           &type, &format, &n, &after, &data) == Success && data) {
+        if (n) active = *(Window *)data;
+        XFree(data);
+        if (type == XA_WINDOW) return active ? client(d, active) : 0;
+    }
+    if (!XQueryTree(d, DefaultRootWindow(d), &root, &parent, &children, &count)) return 0;
+    for (i = count; i-- > 0 && !active;) {
         if (XGetWindowAttributes(d, children[i], &a) && a.map_state == IsViewable && a.class == InputOutput)
             active = client(d, children[i]);
     }
@@ -75,7 +116,7 @@ static int equals(const uint16_t *wide, const char *text)
 }
 
 /* By class "HHTaskBar", or by a top-level window's title (ASCII titles). */
-Window FindWindowW(const uint16_t *className, const uint16_t *windowName)
+static Window find_window(const uint16_t *className, const uint16_t *windowName)
 {
     Display *d = display();
     Window root, parent, *children, found = 0;
@@ -93,7 +134,7 @@ Window FindWindowW(const uint16_t *className, const uint16_t *windowName)
     return found;
 }
 
-int GetWindowRect(Window w, RECT *rect)
+static int window_rect(Window w, RECT *rect)
 {
     Display *d = display();
     XWindowAttributes a;
@@ -113,26 +154,76 @@ int GetWindowRect(Window w, RECT *rect)
     return 1;
 }
 
-int SetForegroundWindow(Window w)
+static void activate(Display *d, Window w)
+{
+    XEvent e;
+    memset(&e, 0, sizeof(e));
+    e.xclient.type = ClientMessage;
+    e.xclient.window = w;
+    e.xclient.message_type = XInternAtom(d, "_NET_ACTIVE_WINDOW", False);
+    e.xclient.format = 32;
+    e.xclient.data.l[0] = 1;
+    XMapRaised(d, w);
+    XSendEvent(d, DefaultRootWindow(d), False, SubstructureRedirectMask | SubstructureNotifyMask, &e);
+    XFlush(d);
+}
+
+static int set_foreground(Window w)
 {
     Display *d = display();
-    Window top;
-    if (!d) return 0;
-    if (w == DefaultRootWindow(d)) return 1;
-    if (!(top = top_level(d, w))) return 0;
-    XMapRaised(d, top);
+    if (!d || !w) return 0;
+    if (w != DefaultRootWindow(d)) activate(d, managed(d, w));
+    return 1;
+}
+
+static int show_window(Window w, int command)
+{
+    Display *d = display();
+    Window m;
+    if (!d || !w) return 0;
+    m = managed(d, w);
+    if (command == SW_HIDE || command == SW_MINIMIZE) XUnmapWindow(d, m);
+    else activate(d, m);
     XFlush(d);
     return 1;
 }
 
+Window GetActiveWindow(void)
+{
+    Display *d = begin();
+    Window w = active_window();
+    end(d);
+    return w;
+}
+
+Window FindWindowW(const uint16_t *className, const uint16_t *windowName)
+{
+    Display *d = begin();
+    Window w = find_window(className, windowName);
+    end(d);
+    return w;
+}
+
+int GetWindowRect(Window w, RECT *rect)
+{
+    Display *d = begin();
+    int done = window_rect(w, rect);
+    end(d);
+    return done;
+}
+
+int SetForegroundWindow(Window w)
+{
+    Display *d = begin();
+    int done = set_foreground(w);
+    end(d);
+    return done;
+}
+
 int ShowWindow(Window w, int command)
 {
-    Display *d = display();
-    Window top;
-    if (!d || !(top = top_level(d, w))) return 0;
-    if (command == SW_HIDE) XUnmapWindow(d, top);
-    else if (command == SW_MINIMIZE) XLowerWindow(d, top);
-    else XMapRaised(d, top);
-    XFlush(d);
-    return 1;
+    Display *d = begin();
+    int done = show_window(w, command);
+    end(d);
+    return done;
 }

@@ -15,9 +15,17 @@ class Device : IDisposable
 {
     public static readonly string Dir = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/');
     public const string Programs = "/Windows/시작 메뉴/프로그램";
-    static readonly byte[] namedIcons = File.ReadAllBytes(Dir + "/images/named_icons/named_icons.ck");
+    static readonly byte[] namedIcons = NamedIcons();
     static readonly Dictionary<FieldInfo, object> settings = typeof(Configuration).GetFields(BindingFlags.Static | BindingFlags.Public)
         .ToDictionary(f => f, f => f.GetValue(null));
+
+    /// <summary>The named_icons.ck the build put beside the program (the program deletes it once unpacked).</summary>
+    static byte[] NamedIcons()
+    {
+        string ck = Dir + "/images/named_icons/named_icons.ck", kept = Dir + "/named_icons.ck.built";
+        if (File.Exists(ck)) File.Copy(ck, kept, true);
+        return File.ReadAllBytes(kept);
+    }
 
     readonly List<string> made = new List<string>();
     readonly List<string> root;
@@ -53,6 +61,9 @@ class Device : IDisposable
         File.WriteAllText(Dir + "/config.xml", "<Apps>" + apps + "</Apps>");
     }
 
+    /// <summary>The Options item, as makeItems writes it.</summary>
+    public static readonly string Options = "<App Type=\"3\" DisplayName=\"Options\" FullName=\"hypertouch\" Path=\"1\" Image=\"\" RGB=\"50:50:50\" Removable=\"1\" />";
+
     public static string App(int type, string name, string path, string children = "")
     {
         return string.Format("<App Type=\"{0}\" DisplayName=\"{1}\" FullName=\"{1}\" Path=\"{2}\" Image=\"\" RGB=\"50:50:50\" Removable=\"1\">{3}</App>",
@@ -65,12 +76,26 @@ class Device : IDisposable
         Main = new HyperTouchMain();
         Main.Show();
         if (!Ui.WaitFor(() => Ui.Field<bool>(Main, "Initialized"))) throw new TimeoutException("HyperTouch did not load");
-        Ui.Pause(300);
+        Settle();
         return Main;
+    }
+
+    /// <summary>
+    /// Lets the screen settle with the focus on the main form: gaining the focus or being
+    /// activated plays the icons in, and a tap during that is not taken.
+    /// </summary>
+    public void Settle()
+    {
+        Ui.WaitFor(() => Form.ActiveForm == Main, 3000);
+        Main.Focus();
+        Ui.Pause(300);
+        Ui.WaitFor(() => Field<HyperTouchMain.AnimationType>("animating") == HyperTouchMain.AnimationType.none);
     }
 
     public void Close(HyperTouchMain main)
     {
+        // Closing is the End key's press too: no End key action while the program ends.
+        Configuration.EndKeyAction = Configuration.DoubleEndKeyAction = 0;
         main.NoQuit = false;
         main.Close();
         Ui.WaitFor(() => main.IsDisposed, 3000);

@@ -24,7 +24,7 @@ public class ItemTests : IDisposable
     [Fact]
     public void H5_AFolderAddedOnAnEmptySlotIsSavedAndStaysAfterARestart()
     {
-        device.Config(Device.App(3, "Options", "1"));
+        device.Config(Device.Options);
         HyperTouchMain main = device.Start();
 
         device.LongPress(device.Slot(5), 4);
@@ -40,7 +40,7 @@ public class ItemTests : IDisposable
     [Fact]
     public void H5_MoveGoesToAnEmptySlotOrSwapsWithTheItemTapped()
     {
-        device.Config(Device.App(3, "Options", "1") + string.Concat(Enumerable.Range(1, 5).Select(i => Device.App(0, "p" + i, "\\Windows\\p" + i + ".exe"))));
+        device.Config(Device.Options + string.Concat(Enumerable.Range(1, 5).Select(i => Device.App(0, "p" + i, "\\Windows\\p" + i + ".exe"))));
         HyperTouchMain main = device.Start();
         item p5 = device.Find("p5"), p4 = device.Find("p4");
         int p4Index = p4.index;
@@ -59,7 +59,7 @@ public class ItemTests : IDisposable
     [Fact]
     public void H5_DeleteAndMultiDeleteRemoveItemsAndAFoldersChildren()
     {
-        device.Config(Device.App(3, "Options", "1") + Device.App(0, "a", "a.exe") + Device.App(0, "b", "b.exe") + Device.App(0, "c", "c.exe")
+        device.Config(Device.Options + Device.App(0, "a", "a.exe") + Device.App(0, "b", "b.exe") + Device.App(0, "c", "c.exe")
             + Device.App(0, "d", "d.exe") + Device.App(5, "폴더", "폴더", Device.App(0, "안쪽", "in.exe")));
         device.Start();
 
@@ -80,7 +80,7 @@ public class ItemTests : IDisposable
     [Fact]
     public void H5_PropertiesRenameAndRecolourTheItemAndAreSaved()
     {
-        device.Config(Device.App(3, "Options", "1") + Device.App(0, "a", "a.exe"));
+        device.Config(Device.Options + Device.App(0, "a", "a.exe"));
         device.Start();
         item a = device.Find("a");
         Ui.When(() => Open<frmEditItem>() != null, () =>
@@ -101,7 +101,7 @@ public class ItemTests : IDisposable
     [Fact]
     public void H5_AContactIsCalledOrTextedThroughTheCarriersComposer()
     {
-        device.Config(Device.App(3, "Options", "1") + Device.App(1, "홍길동", "010-1234-5678"));
+        device.Config(Device.Options + Device.App(1, "홍길동", "010-1234-5678"));
         device.Start();
         item contact = device.Find("홍길동");
 
@@ -134,7 +134,7 @@ public class ItemTests : IDisposable
     public void H6_OneSlotModeListsProgramsAndAddsTheTappedOneThere()
     {
         device.Shortcut("전화", "cprog");
-        device.Config(Device.App(3, "Options", "1"));
+        device.Config(Device.Options);
         HyperTouchMain main = device.Start();
         string[] listed = null;
         Ui.When(() => Open<frmAddItem>() != null && Ui.Field<bool>(Open<frmAddItem>(), "ItemLoaded"), () =>
@@ -160,7 +160,7 @@ public class ItemTests : IDisposable
         string photo = Path.GetTempFileName();
         using (var bmp = new System.Drawing.Bitmap(20, 20)) bmp.Save(photo, System.Drawing.Imaging.ImageFormat.Png);
         File.WriteAllText("/pim.vol", "홍길동\t\t010-1111-2222\t02-333-4444\t" + photo + "\n가나다\t031-555-6666\t\t\t\n번호없음\t\t\t\t\n");
-        device.Config(Device.App(3, "Options", "1"));
+        device.Config(Device.Options);
         device.Start();
         string[] listed = null;
         Ui.When(() => Open<frmAddItem>() != null && Ui.Field<bool>(Open<frmAddItem>(), "ItemLoaded"), () =>
@@ -192,7 +192,7 @@ public class ItemTests : IDisposable
         File.WriteAllText(favorites + "/broken.url", "[InternetShortcut]\r\n");
         try
         {
-            device.Config(Device.App(3, "Options", "1"));
+            device.Config(Device.Options);
             HyperTouchMain main = device.Start();
             string[] listed = null;
             int scrolled = -1;

@@ -91,7 +91,7 @@ public class MainScreenTests : IDisposable
 
         // A model with no carrier has no check.
         Environment.SetEnvironmentVariable("DEVICE_OEM_INFO", "PORT-NOCARRIER");
-        Ui.Pause(600);
+        device.Settle();
         device.Tap(phone);
         Assert.Equal("cprog.exe started with:", device.WaitForLog());
         Assert.True(Ui.WaitFor(() => device.Field<HyperTouchMain.AnimationType>("animating") == HyperTouchMain.AnimationType.none));
@@ -128,7 +128,7 @@ public class MainScreenTests : IDisposable
     [Fact]
     public void H4_AFolderOpensOnTapAndClosesByItsHeaderOrASwipeUp()
     {
-        device.Config(Device.App(3, "Options", "1") + Device.App(5, "폴더", "폴더", Device.App(0, "안쪽", "\\Windows\\in.exe")));
+        device.Config(Device.Options + Device.App(5, "폴더", "폴더", Device.App(0, "안쪽", "\\Windows\\in.exe")));
         HyperTouchMain main = device.Start();
         item folder = device.Find("폴더");
 

@@ -17,7 +17,7 @@ public class RuleTests : IDisposable
     [Fact]
     public void ConfigXmlKeepsItemsFoldersAndTheirChildrenAcrossSaveAndLoad()
     {
-        device.Config(Device.App(3, "Options", "1") + Device.App(2, "웹", "http://example.com")
+        device.Config(Device.Options + Device.App(2, "웹", "http://example.com")
             + Device.App(5, "폴더", "폴더", Device.App(0, "안쪽", "\"\\Windows\\in.exe\" -a")));
         HyperTouchMain main = device.Start();
         item web = device.Find("웹");
@@ -34,6 +34,34 @@ public class RuleTests : IDisposable
         Assert.Same(folder, inner.parent);
         Assert.Equal("\"\\Windows\\in.exe\" -a", inner.path);
         Assert.Equal(new[] { 0, 1, 2 }, new[] { "Options", "웹", "폴더" }.Select(n => device.Find(n).index));
+    }
+
+    [Fact]
+    public void OptionsXmlKeepsEverySettingAcrossSaveAndLoad()
+    {
+        HyperTouchMain main = device.Start();
+        Configuration.PinnedLine = 2;
+        Configuration.RightTopItem = (int)Configuration.TopItems.Time24;
+        Configuration.UsePhysics = false;
+        Configuration.DoubleEndKeyAction = 1;
+        Configuration.UseBackgroundImage = true;
+        Configuration.BackgroundImage = "\\My Documents\\wall.png";
+        main.saveOptions();
+
+        Configuration.PinnedLine = 0;
+        Configuration.RightTopItem = 0;
+        Configuration.UsePhysics = true;
+        Configuration.DoubleEndKeyAction = 0;
+        Configuration.UseBackgroundImage = false;
+        Configuration.BackgroundImage = "";
+        typeof(HyperTouchMain).GetMethod("loadOptions", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(main, null);
+
+        Assert.Equal(2, Configuration.PinnedLine);
+        Assert.Equal((int)Configuration.TopItems.Time24, Configuration.RightTopItem);
+        Assert.False(Configuration.UsePhysics);
+        Assert.Equal(1, Configuration.DoubleEndKeyAction);
+        Assert.True(Configuration.UseBackgroundImage);
+        Assert.Equal("\\My Documents\\wall.png", Configuration.BackgroundImage);
     }
 
     static ProcessStartInfo Resolve(HyperTouchMain main, string command)

@@ -458,6 +458,8 @@ namespace HyperTouch
 				}
 				_ThreadQueue.Clear();
 				OnClosed(new EventArgs());
+				// Mono's Application.Exit closes the forms, which OnClosing refuses while NoQuit holds.
+				NoQuit = false;
 				Application.Exit();
 			}
 		}
