@@ -17,19 +17,14 @@ public class MainScreenTests : IDisposable
     /// <summary>Runs Program.Main; inspect sees the main form once its items are loaded, then it closes.</summary>
     void RunProgram(Action<HyperTouchMain> inspect)
     {
-        var timer = new Timer { Interval = 100 };
-        timer.Tick += delegate
+        Ui.When(() => Application.OpenForms.OfType<HyperTouchMain>().Any(m => Ui.Field<bool>(m, "Initialized")), () =>
         {
-            HyperTouchMain main = Application.OpenForms.OfType<HyperTouchMain>().FirstOrDefault();
-            if (main == null || !Ui.Field<bool>(main, "Initialized")) return;
-            timer.Stop();
+            HyperTouchMain main = Application.OpenForms.OfType<HyperTouchMain>().First();
             device.Main = main;
             inspect(main);
             device.Close(main);
-        };
-        timer.Start();
+        });
         Ui.RunMain("HyperTouch", "HyperTouch.Program");
-        timer.Dispose();
     }
 
     [Fact]
@@ -60,21 +55,15 @@ public class MainScreenTests : IDisposable
     {
         device.Start();
         bool shown = false;
-        var timer = new Timer { Interval = 100 };
-        timer.Tick += delegate
+        Ui.When(() => Application.OpenForms.OfType<frmOptions>().Any(), () =>
         {
-            Form options = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "frmOptions");
-            if (options == null) return;
-            timer.Stop();
             shown = true;
-            options.Close();
-        };
-        timer.Start();
+            Application.OpenForms.OfType<frmOptions>().First().Close();
+        });
 
         device.Tap(device.Find("Options"));
 
         Assert.True(Ui.WaitFor(() => shown));
-        timer.Dispose();
     }
 
     [Fact]

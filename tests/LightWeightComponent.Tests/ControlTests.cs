@@ -43,16 +43,12 @@ public class ControlTests : HostForm
     [Fact]
     public void L2_MsgBoxWaitsForAButtonAndReturnsItsIndex()
     {
-        var timer = new Timer { Interval = 100 };
-        timer.Tick += delegate
+        Ui.When(() => Ui.Field<List<LightWeightControl>>(form, "Childs").Any(c => c.Name == "MsgBox"), () =>
         {
-            var box = Ui.Field<List<LightWeightControl>>(form, "Childs").FirstOrDefault(c => c.Name == "MsgBox");
-            if (box == null) return;
-            timer.Stop();
+            var box = Ui.Field<List<LightWeightControl>>(form, "Childs").First(c => c.Name == "MsgBox");
             Rectangle second = box.Childs.OfType<LightWeightButton>().Single(b => b.Text == "아니오").GetRenderRectangle();
             Ui.Tap(form, second.X + second.Width / 2, second.Y + second.Height / 2);
-        };
-        timer.Start();
+        });
 
         int result = form.MsgBox("제목", "내용", null, "예", "아니오");
 

@@ -44,18 +44,13 @@ public class DemoTests : IDisposable
         LightWeightConfiguration.Dispose();
         bool waiter = false;
         int cells = 0;
-        var timer = new Timer { Interval = 100 };
-        timer.Tick += delegate
+        Ui.When(() => Application.OpenForms.OfType<Test>().Any(f => f != demo && f.Visible && f.ShowWaiter), () =>
         {
-            Test shown = Application.OpenForms.OfType<Test>().FirstOrDefault(f => f != demo && f.Visible);
-            if (shown == null || !shown.ShowWaiter) return;
+            Test shown = Application.OpenForms.OfType<Test>().First(f => f != demo && f.Visible);
             waiter = true;
-            var vc = Ui.Field<LightWeightViewController>(shown, "vc1");
-            cells = vc.ActiveView.Childs.Count;
-            timer.Stop();
+            cells = Ui.Field<LightWeightViewController>(shown, "vc1").ActiveView.Childs.Count;
             shown.Close();
-        };
-        timer.Start();
+        });
 
         Ui.RunMain("LightWeightComponent", "LightWeightComponent.Program");
 
@@ -72,17 +67,13 @@ public class DemoTests : IDisposable
         var cell5 = Ui.Field<LightWeightTableCell>(demo, "cell5");
         int selectorTop = cell4.Top, height = tv1.Height;
         bool boxShown = false;
-        var timer = new Timer { Interval = 100 };
-        timer.Tick += delegate
+        Func<LightWeightControl> box = () => Ui.Field<System.Collections.Generic.List<LightWeightControl>>(demo, "Childs").FirstOrDefault(c => c.Name == "MsgBox");
+        Ui.When(() => box() != null, () =>
         {
-            var box = Ui.Field<System.Collections.Generic.List<LightWeightControl>>(demo, "Childs").FirstOrDefault(c => c.Name == "MsgBox");
-            if (box == null) return;
             boxShown = true;
-            timer.Stop();
-            Point p = Center(box.Childs.OfType<LightWeightButton>().Single());
+            Point p = Center(box().Childs.OfType<LightWeightButton>().Single());
             Ui.Tap(demo, p.X, p.Y);
-        };
-        timer.Start();
+        });
 
         Point button = Center(tv1.Childs[0].Childs[0]);
         Ui.Tap(demo, button.X, button.Y);
