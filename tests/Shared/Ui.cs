@@ -34,13 +34,15 @@ static class Ui
     public static List<string> AnswerMessages(Action action, Func<string, DialogResult?> answer = null, int expected = 0)
     {
         var texts = new List<string>();
+        // A box stays open for a while after it is answered: each is answered once.
+        var answered = new HashSet<Form>();
         var timer = new Timer { Interval = 100 };
         timer.Tick += delegate
         {
             foreach (Form form in Application.OpenForms)
             {
                 string text = MessageText(form);
-                if (text == null || !form.Visible) continue;
+                if (text == null || !form.Visible || !answered.Add(form)) continue;
                 texts.Add(text);
                 DialogResult? result = answer == null ? null : answer(text);
                 if (result.HasValue) form.DialogResult = result.Value; else form.Close();
