@@ -52,7 +52,7 @@ lightweight: build
 	$(SCREEN) mono 003_LightWeightComponent/src/$(OUT)/LightWeightComponent.exe
 
 # RingMyBell, with the handset's current ringtone (a file that "plays" 3 s) and .mp3 association.
-# The default device (SKT) stops at the licence check; DEVICE_OEM_INFO=GT-I8000 (no carrier) opens it.
+# The device (SKT) stops at the licence check, which the licence stand-in always refuses.
 ringmybell: build device-root
 	$(REG) set HKCU 'ControlPanel\Sounds\RingTone0' Sound '\windows\Ringtone.wma'
 	$(REG) set HKCR .mp3 '' mp3file
@@ -61,12 +61,14 @@ ringmybell: build device-root
 
 # HyperTouch. The device's programs that it starts are host program stand-ins in \Windows: the
 # phone, call log and messaging programs (with Start Menu shortcuts), the SMS composer, the settings
-# programs and the help viewer (Mono opens help with MONO_HELP_VIEWER). It runs from \Windows, where
+# programs and the help viewer (Mono opens help with MONO_HELP_VIEWER), with mainhelp.htm in \Windows,
+# where the device's viewer finds help files. It runs from \Windows, where
 # the device finds a program named without a folder. TODAY=1 starts it as an item of the Today screen.
 hypertouch: build device-root
 	mkdir -p "/Windows/시작 메뉴/프로그램"
 	for n in cprog calllog mmsc mmsdummy setting_wifi setting_bt setting_a ctlpnl wrlsmgr peghelp; do \
 	  cp stubs/HostProgram/$(OUT)/HostProgram.exe /Windows/$$n.exe; done
+	cp 002_HyperTouch/src/$(OUT)/mainhelp.htm /Windows/
 	for p in cprog:전화 calllog:통화기록 mmsc:문자; do \
 	  t='"\Windows\'$${p%%:*}'.exe"'; printf '%s#%s' $${#t} "$$t" > "/Windows/시작 메뉴/프로그램/$${p#*:}.lnk"; done
 	$(REG) delete HKLM 'Software\Microsoft\Today\Items\HyperTouch'

@@ -1,8 +1,9 @@
 // The device's state that HyperTouch reads and watches: counts of missed calls and unread
-// messages (none on a new handset), and SystemState instances that raise Changed when the
-// property they watch is set.
+// messages from the registry (SystemState.cs says where), and SystemState instances that raise
+// Changed when the property they watch is set.
 using System;
 using System.Collections.Generic;
+using Microsoft.Win32;
 
 namespace Microsoft.WindowsMobile.Status
 {
@@ -48,18 +49,14 @@ namespace Microsoft.WindowsMobile.Status
             }
         }
 
-        static int Count(SystemProperty property)
+        static int Count(string messages)
         {
-            lock (device)
-            {
-                object value;
-                return device.TryGetValue(property, out value) ? (int)value : 0;
-            }
+            return Read(Registry.LocalMachine, @"System\State\Messages\" + messages + @"\Unread", "Count", 0);
         }
 
-        public static int PhoneMissedCalls { get { return Count(SystemProperty.PhoneMissedCalls); } }
-        public static int MessagingSmsUnread { get { return Count(SystemProperty.MessagingSmsUnread); } }
-        public static int MessagingMmsUnread { get { return Count(SystemProperty.MessagingMmsUnread); } }
-        public static int MessagingTotalEmailUnread { get { return Count(SystemProperty.MessagingTotalEmailUnread); } }
+        public static int PhoneMissedCalls { get { return Read(Registry.CurrentUser, @"System\State\Phone", "Missed Call Count", 0); } }
+        public static int MessagingSmsUnread { get { return Count("SMS"); } }
+        public static int MessagingMmsUnread { get { return Count("MMS"); } }
+        public static int MessagingTotalEmailUnread { get { return Count("EmailClient"); } }
     }
 }

@@ -1,7 +1,8 @@
 /* Stand-in for the device's coredll.dll: only what RingMyBell calls (other parts add theirs in
  * coredll-*.c files beside this one).
- * SystemParametersInfoW answers SPI_GETOEMINFO with the device's model: the environment
- * variable DEVICE_OEM_INFO, or SCH-M710 (an Omnia2 on SKT) when it is not set.
+ * SystemParametersInfoW answers SPI_GETOEMINFO with the device's model, SCH-M710 (an Omnia2 on
+ * SKT); nothing read at start changes it. SetOemInfo, which the device does not have, is for tests
+ * alone: it sets another model (NULL puts back SCH-M710).
  * WaitForSingleObject waits on a wait handle that is a file descriptor which becomes readable
  * once the object is signalled and stays so (a manual-reset event), as aygshell's
  * SndGetWaitHandle hands out: an eventfd that is written when the sound ends. A wait goes on
@@ -9,7 +10,7 @@
 #include <errno.h>
 #include <poll.h>
 #include <stdint.h>
-#include <stdlib.h>
+#include <stdio.h>
 #include <string.h>
 #include <time.h>
 
@@ -19,15 +20,21 @@
 #define WAIT_FAILED 0xFFFFFFFFu
 #define INFINITE 0xFFFFFFFFu
 
+static char model[64] = "SCH-M710";
+
+/* Tests only. */
+void SetOemInfo(const char *oemInfo)
+{
+    snprintf(model, sizeof model, "%s", oemInfo == NULL ? "SCH-M710" : oemInfo);
+}
+
 /* pvParam is a UTF-16 buffer of uiParam characters; the model is ASCII. */
 int SystemParametersInfoW(uint32_t uiAction, uint32_t uiParam, void *pvParam, uint32_t fWinIni)
 {
-    const char *model = getenv("DEVICE_OEM_INFO");
     uint16_t *out = pvParam;
     size_t i, n;
     (void)fWinIni;
     if (uiAction != SPI_GETOEMINFO || out == NULL) return 0;
-    if (model == NULL || *model == '\0') model = "SCH-M710";
     n = strlen(model);
     if (n + 1 > uiParam) return 0;
     for (i = 0; i < n; i++) out[i] = (unsigned char)model[i];

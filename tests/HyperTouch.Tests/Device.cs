@@ -175,7 +175,7 @@ class Device : IDisposable
         foreach (string file in new[] { "config.xml", "options.xml" }) File.Delete(Dir + "/" + file);
         File.WriteAllBytes(Dir + "/images/named_icons/named_icons.ck", namedIcons);
         foreach (var setting in settings) setting.Key.SetValue(null, setting.Value);
-        Environment.SetEnvironmentVariable("DEVICE_OEM_INFO", null);
+        DeviceModel.SetOemInfo(null);
         Environment.SetEnvironmentVariable("HOST_PROGRAM_LOG", null);
         File.Delete(Log);
     }

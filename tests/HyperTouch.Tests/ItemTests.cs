@@ -99,6 +99,32 @@ public class ItemTests : IDisposable
     }
 
     [Fact]
+    public void H5_PropertiesWarnOnlyWhenTheNameIsEmptiedAndThenKeepTheOldName()
+    {
+        device.Config(Device.Options + Device.App(0, "a", "a.exe"));
+        device.Start();
+        item a = device.Find("a");
+        var warned = new System.Collections.Generic.List<string>();
+        string[] opening = null;
+        Ui.When(() => Open<frmEditItem>() != null, () =>
+        {
+            frmEditItem edit = Open<frmEditItem>();
+            Ui.Pause(500);
+            opening = warned.ToArray();
+            Ui.Field<TextBox>(edit, "txtName").Text = "";
+            Ui.Field<TrackBar>(edit, "tbRed").Focus();
+            Ui.Pause(500);
+            edit.Close();
+        });
+
+        Ui.AnswerMessages(() => device.LongPress(device.Where(a), 4), text => { warned.Add(text); return DialogResult.OK; });
+
+        Assert.Empty(opening);
+        Assert.Contains("이름을 입력해주세요", warned);
+        Assert.Equal("a", a.name);
+    }
+
+    [Fact]
     public void H5_AContactIsCalledOrTextedThroughTheCarriersComposer()
     {
         device.Config(Device.Options + Device.App(1, "홍길동", "010-1234-5678"));
@@ -195,11 +221,14 @@ public class ItemTests : IDisposable
             device.Config(Device.Options);
             HyperTouchMain main = device.Start();
             string[] listed = null;
-            int scrolled = -1;
+            int hovered = -1, scrolled = -1;
             Ui.When(() => Open<frmAddItem>() != null && Ui.Field<bool>(Open<frmAddItem>(), "ItemLoaded"), () =>
             {
                 Form picker = Open<frmAddItem>();
                 listed = Listed(picker);
+                // X moves the pointer with no button down; the device moves only a finger that is down.
+                Ui.Mouse(picker, "OnMouseMove", 200, 300, MouseButtons.None);
+                hovered = Ui.Field<int>(picker, "CurrentY");
                 Ui.Drag(picker, 200, 600, 200, 100, 5, 10);
                 Ui.WaitFor(() => false, 1500);
                 scrolled = Ui.Field<int>(picker, "CurrentY");
@@ -215,6 +244,7 @@ public class ItemTests : IDisposable
 
             Assert.Equal(12, listed.Length);
             Assert.DoesNotContain("broken", listed);
+            Assert.Equal(0, hovered);
             Assert.InRange(scrolled, 1, 12 * 90 - 660);
             Assert.Equal("http://site" + int.Parse(listed[0].Substring(4)) + ".example/", device.Find(listed[0]).path);
             Assert.Equal(ItemType.bookmark, device.Find(listed[1]).type);

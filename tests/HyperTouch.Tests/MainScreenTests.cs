@@ -79,7 +79,7 @@ public class MainScreenTests : IDisposable
         Assert.Equal(0, new FileInfo(device.Log).Length);
 
         // A model with no carrier has no check.
-        Environment.SetEnvironmentVariable("DEVICE_OEM_INFO", "PORT-NOCARRIER");
+        DeviceModel.SetOemInfo("PORT-NOCARRIER");
         device.Settle();
         device.Tap(phone);
         Assert.Equal("cprog.exe started with:", device.WaitForLog());
@@ -148,11 +148,9 @@ public class MainScreenTests : IDisposable
     public void H7_InfoAreaDrawsItsItemsAndBadgesCountTheDevicesState()
     {
         HyperTouchMain main = device.Start();
-        using (RegistryKey sms = Registry.LocalMachine.CreateSubKey(@"System\State\Messages\SMS\Unread"))
-            sms.SetValue("Count", 4);
-        try
+        using (new RegistryValue(Registry.LocalMachine, @"System\State\Messages\SMS\Unread", "Count", 4))
+        using (new RegistryValue(Registry.CurrentUser, @"System\State\Phone", "Missed Call Count", 2))
         {
-            Microsoft.WindowsMobile.Status.SystemState.SetDeviceState(Microsoft.WindowsMobile.Status.SystemProperty.PhoneMissedCalls, 2);
             Configuration.LeftTopItem = (int)Configuration.TopItems.DateTimeAnalog;
             Configuration.RightTopItem = (int)Configuration.TopItems.Battery;
 
@@ -167,11 +165,6 @@ public class MainScreenTests : IDisposable
             Configuration.LeftTopItem = (int)Configuration.TopItems.Time24;
             main.UpdateInformation();
             Assert.True(Lit(main.bmLeftText, c => c.R > 150) > 20);
-        }
-        finally
-        {
-            Registry.LocalMachine.DeleteSubKeyTree(@"System\State\Messages\SMS", false);
-            Microsoft.WindowsMobile.Status.SystemState.SetDeviceState(Microsoft.WindowsMobile.Status.SystemProperty.PhoneMissedCalls, 0);
         }
     }
 

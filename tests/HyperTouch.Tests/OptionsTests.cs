@@ -147,6 +147,32 @@ public class OptionsTests : IDisposable
     }
 
     [Fact]
+    public void H9_QuitInTheSystemOptionsAsksSavesTheOptionsAndEndsTheProgram()
+    {
+        // Each step runs from the loop that is running then and returns to it, as a finger's does:
+        // pumping messages after the quit would take the quit message away from the loops.
+        Ui.When(() => Application.OpenForms.OfType<HyperTouchMain>().Any(m => Ui.Field<bool>(m, "Initialized")), () =>
+        {
+            device.Main = Application.OpenForms.OfType<HyperTouchMain>().First();
+            device.Settle();
+            device.Tap(device.Find("Options"));
+        });
+        Ui.When(() => Application.OpenForms.OfType<frmOptions>().Any(f => f.Visible), () =>
+        {
+            Form options = Application.OpenForms.OfType<frmOptions>().First();
+            Press(options, Cell(options, "시스템 옵션"), 50);
+            var r = Control<LightWeightButton>(Cell(options, "하이퍼터치 종료"), ButtonTags.Quit).GetRenderRectangle();
+            Ui.Tap(options, r.X + r.Width / 2, r.Y + r.Height / 2);
+        });
+
+        // Program.Main returns once the program has ended.
+        var asked = Ui.AnswerMessages(() => Ui.RunMain("HyperTouch", "HyperTouch.Program"), text => DialogResult.Yes);
+
+        Assert.Equal(new[] { "정말로 하이퍼터치를 종료하시겠습니까?" }, asked);
+        Assert.True(File.Exists(Device.Dir + "/options.xml"));
+    }
+
+    [Fact]
     public void ItemManagerCompactsGapsAwayAndSearchRebuildsTheGridFromTheStartMenu()
     {
         device.Shortcut("전화", "cprog");

@@ -39,7 +39,7 @@ public class ShellTests : IDisposable
     [Fact]
     public void H10_ArrowKeysOnAnOmniaTurnPagesOpenOptionsAndEnterSendsTheScreenAwayAndBack()
     {
-        Environment.SetEnvironmentVariable("DEVICE_OEM_INFO", "SCH-M490");
+        DeviceModel.SetOemInfo("SCH-M490");
         Configuration.UseArrowReturnKey = true;
         device.Config(string.Concat(Enumerable.Range(0, 40).Select(i => Device.App(0, "p" + i, "p" + i + ".exe"))));
         device.Start();
@@ -90,26 +90,22 @@ public class ShellTests : IDisposable
     }
 
     [Fact]
-    public void H10_HelpOpensMainhelpInTheHelpViewerAndExitAsksThenEndsTheProgram()
+    public void H10_HelpOpensMainhelpInTheHelpViewer()
     {
         device.Shortcut("도움말", "peghelp");
         Environment.SetEnvironmentVariable("MONO_HELP_VIEWER", "/Windows/peghelp.exe");
         bool helped = false;
-        System.Collections.Generic.List<string> asked = null;
         Ui.When(() => Application.OpenForms.OfType<HyperTouchMain>().Any(m => Ui.Field<bool>(m, "Initialized")), () =>
         {
             HyperTouchMain main = Application.OpenForms.OfType<HyperTouchMain>().First();
             typeof(Control).GetMethod("OnHelpRequested", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(main, new object[] { new HelpEventArgs(System.Drawing.Point.Empty) });
             helped = device.WaitForLog() == "peghelp.exe started with: mainhelp.htm#help_contents";
-            asked = Ui.AnswerMessages(() => main.mnuExit_Click(main, EventArgs.Empty), text => DialogResult.Yes);
+            device.Close(main);
         });
 
-        // Program.Main returns once the program has ended.
         Ui.RunMain("HyperTouch", "HyperTouch.Program");
 
         Assert.True(helped);
-        Assert.Equal(new[] { "정말로 하이퍼터치를 종료하시겠습니까?" }, asked);
-        Assert.True(System.IO.File.Exists(Device.Dir + "/options.xml"));
     }
 
     class TodayScreen : MessageWindow

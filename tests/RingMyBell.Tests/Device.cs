@@ -23,7 +23,6 @@ public abstract class Device : IDisposable
     static readonly string[] Roots = { Unix(Folder), "/My Documents", "/My Storage", "/LGT Storage", "/MITs Store", ConfigDir };
 
     readonly HashSet<string> before = new HashSet<string>(Entries());
-    readonly string model = Environment.GetEnvironmentVariable("DEVICE_OEM_INFO");
     readonly RegistryValue ringtone, mp3;
 
     protected Device()
@@ -39,7 +38,7 @@ public abstract class Device : IDisposable
         // Closing frmMain ends with Application.Exit: the next pause takes its quit message.
         foreach (Form f in Application.OpenForms.Cast<Form>().ToList()) if (!f.IsDisposed) f.Close();
         Ui.Pause(100);
-        Environment.SetEnvironmentVariable("DEVICE_OEM_INFO", model);
+        Model(Skt);
         ringtone.Dispose();
         mp3.Dispose();
         foreach (string p in Entries().Except(before).OrderByDescending(p => p.Length))
@@ -54,7 +53,7 @@ public abstract class Device : IDisposable
     /// <summary>The device's model (SPI_GETOEMINFO); null is the stand-in's default, SCH-M710.</summary>
     protected static void Model(string oemInfo)
     {
-        Environment.SetEnvironmentVariable("DEVICE_OEM_INFO", oemInfo);
+        DeviceModel.SetOemInfo(oemInfo);
     }
 
     /// <summary>Makes a file of size bytes at a device path (a sound plays 1 s per 16000 bytes).</summary>
@@ -135,31 +134,5 @@ public abstract class Device : IDisposable
         finally { timer.Stop(); timer.Dispose(); }
         if (error != null) throw new Exception("a step failed", error);
         Assert.Equal(steps.Length, step);
-    }
-
-    /// <summary>Sets one registry value for a test; Dispose puts back what was there.</summary>
-    sealed class RegistryValue : IDisposable
-    {
-        readonly RegistryKey root;
-        readonly string key, name, made;
-        readonly object old;
-
-        public RegistryValue(RegistryKey root, string key, string name, string value)
-        {
-            this.root = root; this.key = key; this.name = name;
-            string[] parts = key.Split('\\');
-            for (int i = 1; i <= parts.Length && made == null; i++)
-                using (RegistryKey k = root.OpenSubKey(string.Join("\\", parts, 0, i)))
-                    if (k == null) made = string.Join("\\", parts, 0, i);
-            using (RegistryKey k = root.OpenSubKey(key)) old = k == null ? null : k.GetValue(name);
-            using (RegistryKey k = root.CreateSubKey(key)) k.SetValue(name, value);
-        }
-
-        public void Dispose()
-        {
-            if (made != null) { root.DeleteSubKeyTree(made, false); return; }
-            using (RegistryKey k = root.OpenSubKey(key, true))
-                if (old != null) k.SetValue(name, old); else k.DeleteValue(name, false);
-        }
     }
 }

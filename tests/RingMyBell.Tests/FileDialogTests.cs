@@ -74,7 +74,8 @@ public class FileDialogTests : Device
             () =>
             {
                 Open(dialog, Folder);
-                dirs = Ui.Field<ListBox>(dialog, "lbDirs").Items.Cast<object>().Select(o => o.ToString()).ToArray();
+                ListBox list = Ui.Field<ListBox>(dialog, "lbDirs");
+                dirs = list.Items.Cast<object>().Select(list.GetItemText).ToArray();
                 files = Files(dialog);
                 Select(dialog, "a.mp3");
                 // Opening the dialog stopped the preview: play waits out that second.
@@ -90,7 +91,7 @@ public class FileDialogTests : Device
                 return true;
             }));
 
-        Assert.Equal(new[] { "..", "/RingMyBellTests/sub" }, dirs);
+        Assert.Equal(new[] { "..", "sub" }, dirs);
         Assert.Equal(new[] { "a.mp3" }, files);
         Assert.True(previewed);
         Assert.Equal(new[] { Changed }, texts);
@@ -98,6 +99,19 @@ public class FileDialogTests : Device
         Assert.Equal(myBell, CurrentRingtone());
         Assert.Equal(myBell, Ui.Field<string>(main, "CurBell"));
         Assert.Equal(16000, new FileInfo(Unix(myBell)).Length);
+    }
+
+    [Fact]
+    public void R6_ExitInTheFileDialogEndsTheProgram()
+    {
+        Model(NoCarrier);
+        Ui.When(() => Application.OpenForms.OfType<frmMain>().Any(f => f.Visible), () => TapButton(Application.OpenForms.OfType<frmMain>().First(), "pbbtnChange"));
+        Ui.When(() => Dialog() != null, () => Ui.Field<MenuItem>(Dialog(), "menuItem1").PerformClick());
+
+        // Program.Main returns once the program has ended.
+        Ui.RunMain("RingMyBell", "RingMyBell.Program");
+
+        Assert.Empty(Application.OpenForms);
     }
 
     [Fact]

@@ -76,12 +76,15 @@ static class Ui
         pointerFiltered = true;
     }
 
-    /// <summary>Sends a mouse event to a form's own handler (OnMouseDown, OnMouseMove or OnMouseUp).</summary>
-    public static void Mouse(Control form, string handler, int x, int y)
+    /// <summary>
+    /// Sends a mouse event to a form's own handler (OnMouseDown, OnMouseMove or OnMouseUp): with
+    /// the finger down, or as X's pointer moving with no button.
+    /// </summary>
+    public static void Mouse(Control form, string handler, int x, int y, MouseButtons button = MouseButtons.Left)
     {
         FilterPointer();
         form.GetType().GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { typeof(MouseEventArgs) }, null)
-            .Invoke(form, new object[] { new MouseEventArgs(MouseButtons.Left, 1, x, y, 0) });
+            .Invoke(form, new object[] { new MouseEventArgs(button, 1, x, y, 0) });
     }
 
     /// <summary>A finger pressed and lifted at one point after holdMs.</summary>

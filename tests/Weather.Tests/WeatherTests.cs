@@ -8,7 +8,7 @@ using System.Net.Sockets;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
-using Microsoft.WindowsMobile.Status;
+using Microsoft.Win32;
 using Weather;
 using Xunit;
 
@@ -19,6 +19,9 @@ public class WeatherTests : IDisposable
     static readonly string Cache = Path.Combine(WeatherDir, "data", "weather.xml");
     static readonly int Port = FreePort();
     Process server;
+    // The device's state, which SystemState reads from the registry: on Wi-Fi and not roaming.
+    readonly RegistryValue wifi = new RegistryValue(Registry.LocalMachine, @"System\State\Hardware", "WiFi", 1);
+    readonly RegistryValue phone = new RegistryValue(Registry.LocalMachine, @"System\State\Phone", "Status", 0);
 
     // frmMain reaches the server stand-in as its proxy, as `make weather` starts it.
     static WeatherTests() { Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + Port); }
@@ -35,8 +38,8 @@ public class WeatherTests : IDisposable
     {
         StopServer();
         Reset();
-        SystemState.SetDeviceState(SystemProperty.PhoneRoaming, false);
-        SystemState.SetDeviceState(SystemProperty.WiFiStateConnected, true);
+        wifi.Dispose();
+        phone.Dispose();
     }
 
     static void Reset()
@@ -167,9 +170,9 @@ public class WeatherTests : IDisposable
     public void W3_RoamingEndsTheProgram()
     {
         WriteConfig(true);
-        SystemState.SetDeviceState(SystemProperty.PhoneRoaming, true);
-
-        var messages = Run(form => { });
+        List<string> messages;
+        using (new RegistryValue(Registry.LocalMachine, @"System\State\Phone", "Status", 0x200))
+            messages = Run(form => { });
 
         Assert.Equal(new[] { "해외로밍 중에는 날씨정보를 수신할 수 없습니다." }, messages);
         Assert.False(File.Exists(Cache));
@@ -179,9 +182,9 @@ public class WeatherTests : IDisposable
     public void W3_WithoutWiFiNoToTheChargeWarningEndsTheProgram()
     {
         WriteConfig(true);
-        SystemState.SetDeviceState(SystemProperty.WiFiStateConnected, false);
-
-        var messages = Run(form => { }, text => DialogResult.No);
+        List<string> messages;
+        using (new RegistryValue(Registry.LocalMachine, @"System\State\Hardware", "WiFi", 0))
+            messages = Run(form => { }, text => DialogResult.No);
 
         Assert.Single(messages);
         Assert.StartsWith("WIFI가 활성화 되지 않았습니다.", messages[0]);

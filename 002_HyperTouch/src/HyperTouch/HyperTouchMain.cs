@@ -433,10 +433,10 @@ namespace HyperTouch
 		}
 		public void mnuExit_Click(object sender, EventArgs e)
 		{
-			ExitApplication();
+			ExitApplication(sender as frmOptions);
 		}
 
-		void ExitApplication()
+		void ExitApplication(frmOptions options)
 		{
 			if (isStandAlone == false)
 			{
@@ -445,23 +445,30 @@ namespace HyperTouch
 			}
 			if (MessageBox.Show("정말로 하이퍼터치를 종료하시겠습니까?", "주의", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) == DialogResult.Yes)
 			{
-				try
-				{
-					saveOptions();
-				}
-				catch
-				{
-				} // just fail-safe
-				foreach (Thread t in _ThreadQueue)
-				{
-					t.Abort();
-				}
-				_ThreadQueue.Clear();
-				OnClosed(new EventArgs());
 				// Mono's Application.Exit closes the forms, which OnClosing refuses while NoQuit holds.
+				// Inside the options screen's modal loop it would end that loop only: the screen
+				// closes, and its caller ends the program once ShowDialog returns (NoQuit off).
 				NoQuit = false;
-				Application.Exit();
+				if (options != null) options.Close(); else EndApplication();
 			}
+		}
+
+		void EndApplication()
+		{
+			try
+			{
+				saveOptions();
+			}
+			catch
+			{
+			} // just fail-safe
+			foreach (Thread t in _ThreadQueue)
+			{
+				t.Abort();
+			}
+			_ThreadQueue.Clear();
+			OnClosed(new EventArgs());
+			Application.Exit();
 		}
 		public bool loadWallpaper()
 		{
@@ -1719,6 +1726,7 @@ namespace HyperTouch
 						{
 							fo.Dispose();
 						}
+						if (!NoQuit) EndApplication();
 						break;
 				}
 				return;
@@ -1742,6 +1750,7 @@ namespace HyperTouch
 					{
 						fo.ShowDialog();
 					}
+					if (!NoQuit) EndApplication();
 					return;
 				}
 			}

@@ -395,6 +395,7 @@ namespace HyperTouch
 				{
 					fo.ShowDialog();
 				}
+				if (!NoQuit) { EndApplication(); return; }
 
 				this.Invalidate();
 				return;

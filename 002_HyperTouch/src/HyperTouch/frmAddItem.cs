@@ -200,9 +200,9 @@ namespace HyperTouch
             if (ItemAddType == ItemType.executable)
             {
                 items[0] = new item();
-                if (File.Exists(parent.WorkingDirectory + "\\images\\named_icons\\options.png"))
+                if (File.Exists(parent.WorkingDirectory + "\\images\\named_icons\\Options.png"))
                 {
-                    FileStream fs = new FileStream(parent.WorkingDirectory + "\\images\\named_icons\\options.png", FileMode.Open);
+                    FileStream fs = new FileStream(parent.WorkingDirectory + "\\images\\named_icons\\Options.png", FileMode.Open);
                     items[0].bmIcn = new Bitmap(fs);
                     fs.Close();
                 }
@@ -598,6 +598,7 @@ namespace HyperTouch
         protected override void OnMouseMove(MouseEventArgs e)
         {
             base.OnMouseMove(e);
+            if (e.Button == MouseButtons.None) return;
             // Moving the finger up makes CurrentY larger, which scrolls further down the list.
             CurrentY += (PrevY - e.Y);
             MoveLength += Math.Abs(PrevY - e.Y);

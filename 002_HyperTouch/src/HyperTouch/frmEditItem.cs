@@ -41,6 +41,8 @@ namespace HyperTouch
         {
             InitializeComponent();
             this.itm = item;
+            // Mono raises LostFocus before the first OnActivated: the name is there before then.
+            this.txtName.Text = item.name;
         }
 
         protected override void OnLoad(EventArgs e)

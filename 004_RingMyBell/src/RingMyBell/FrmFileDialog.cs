@@ -91,6 +91,8 @@ namespace RingMyBell
 			// 
 			// lbDirs
 			// 
+			this.lbDirs.FormattingEnabled = true;
+			this.lbDirs.Format += new System.Windows.Forms.ListControlConvertEventHandler(this.lb_Format);
 			this.lbDirs.BackColor = System.Drawing.Color.Black;
 			this.lbDirs.ForeColor = System.Drawing.Color.White;
 			this.lbDirs.Location = new System.Drawing.Point(12, 123);
@@ -101,6 +103,8 @@ namespace RingMyBell
 			// 
 			// lbFiles
 			// 
+			this.lbFiles.FormattingEnabled = true;
+			this.lbFiles.Format += new System.Windows.Forms.ListControlConvertEventHandler(this.lb_Format);
 			this.lbFiles.BackColor = System.Drawing.Color.Black;
 			this.lbFiles.ForeColor = System.Drawing.Color.White;
 			this.lbFiles.Location = new System.Drawing.Point(9, 416);
@@ -303,6 +307,15 @@ namespace RingMyBell
 
 		
 		#region ListBox
+		/// <summary>
+		/// The lists show a folder's or file's name, as the device's ToString does (Mono's is the
+		/// full path).
+		/// </summary>
+		private void lb_Format(object sender, System.Windows.Forms.ListControlConvertEventArgs e)
+		{
+			if (e.ListItem is FileSystemInfo) e.Value = ((FileSystemInfo)e.ListItem).Name;
+		}
+
 		private void lbDirs_SelectedIndexChanged(object sender, System.EventArgs e)
 		{
 			if (choiceFlag)
@@ -757,12 +770,13 @@ namespace RingMyBell
 
 		/// <summary>
 		/// Exits the whole application, while menuItem2 only closes this form. Both stop playback
-		/// first.
+		/// first. Application.Exit inside this modal loop ends the loop only under Mono: Abort closes
+		/// the form and asks frmMain to end the program.
 		/// </summary>
 		private void menuItem1_Click(object sender, System.EventArgs e)
 		{
 			p.stopMusic();
-			System.Windows.Forms.Application.Exit();
+			DialogResult = System.Windows.Forms.DialogResult.Abort;
 		}
 	}
 }

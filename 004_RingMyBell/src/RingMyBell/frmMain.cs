@@ -238,14 +238,17 @@ namespace RingMyBell
 				// 3.5 파일 검색제한
 				// 핸드백에 따라 제한을 두는 기준의 차이점이 있음(강제회전등의 적용으로 인한..)
 				// 보완사항 발견시 아래쪽 방식을 적용하되 array 값만 조정해줄 수 있도록함
+				DialogResult result;
 				if(DeviceOemModel.getDeviceModel().Nick == DeviceOemModel.DeviceNick.SHOWOMNIA)
 				{
-					new FrmFileDialog(new string[]{".mp3",".pkg"}, this).ShowDialog();
+					result = new FrmFileDialog(new string[]{".mp3",".pkg"}, this).ShowDialog();
 				}
 				else
 				{
-					new FrmFileDialog(new string[]{".dcf",".mp3",".wma",".pkg",".mmf",".wav",".ogg",".mid",".asf",".m4a",".mp4",".amr",".awb",".aac"}, this).ShowDialog();
+					result = new FrmFileDialog(new string[]{".dcf",".mp3",".wma",".pkg",".mmf",".wav",".ogg",".mid",".asf",".m4a",".mp4",".amr",".awb",".aac"}, this).ShowDialog();
 				}
+				// The dialog's 종료 ends the program.
+				if (result == DialogResult.Abort) { Application.Exit(); return; }
 
 				// The dialog is modal, so the ringtone is read again only after the picker closes,
 				// which picks up any new selection.
