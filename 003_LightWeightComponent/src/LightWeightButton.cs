@@ -134,7 +134,7 @@ namespace LightWeightComponent
                         _bmpText.Dispose();
                     }
 
-                    _bmpText = new Bitmap((int)_textSize.Width, (int)_textSize.Height);
+                    _bmpText = new Bitmap(Math.Max(1, (int)_textSize.Width), Math.Max(1, (int)_textSize.Height));
 
                     using (Graphics gfx = Graphics.FromImage(_bmpText))
                     {
@@ -245,12 +245,15 @@ namespace LightWeightComponent
 
         protected override void OnMouseDown(Object obj, MouseEventArgs e)
         {
+            // A disabled button neither shows the press nor raises Press.
+            if (!Enabled) return;
             _colorTransition = 1;
             this.RefreshNotify(this);
         }
 
         protected override void OnMouseMove(Object obj, MouseEventArgs e)
         {
+            if (!Enabled) return;
             // Dragging off the button removes the pressed look, and returning restores it; edges
             // count as outside.
             if (e.X > 0 && e.X < this.Width && e.Y > 0 && e.Y < this.Height)
@@ -270,6 +273,7 @@ namespace LightWeightComponent
         /// </summary>
         protected override void OnMouseUp(Object obj, MouseEventArgs e)
         {
+            if (!Enabled) return;
             if (e.X > 0 && e.X < this.Width && e.Y > 0 && e.Y < this.Height)
             {
                 if (_buttonImageHighlighted != null)
@@ -293,6 +297,16 @@ namespace LightWeightComponent
             if (_brsReleased != null)
             {
                 _brsReleased.Dispose();
+            }
+
+            if (_brsText != null)
+            {
+                _brsText.Dispose();
+            }
+
+            if (_fntMain != null)
+            {
+                _fntMain.Dispose();
             }
 
             if (_tmrAnimation != null)
@@ -324,6 +338,8 @@ namespace LightWeightComponent
 
             _brsPressed = null;
             _brsReleased = null;
+            _brsText = null;
+            _fntMain = null;
             _tmrAnimation = null;
             _bmpText = null;
 

@@ -285,8 +285,7 @@ namespace LightWeightComponent
                 Rectangle r = lwc.GetRenderRectangle();
                 if (r.IntersectsWith(e.ClipRectangle))
                 {
-                    e.ClipRectangle.Intersect(lwc.GetRenderRectangle());
-                    lwc.OnPaint(e);
+                    lwc.OnPaint(new PaintEventArgs(e.Graphics, Rectangle.Intersect(e.ClipRectangle, r)));
                 }
             }
         }
@@ -304,8 +303,10 @@ namespace LightWeightComponent
             // A disabled control ignores presses, and its children receive nothing.
             if (!_enabled) return;
             _ChildGotEvent = false;
-            // A new press clears any cancellation, so moves and releases flow again.
+            // A new press clears any cancellation and any capture a cancelled touch left, so moves
+            // and releases flow again to the child this press hits, if any.
             mCancelTouchTransaction = false;
+            LastEventControl = null;
             
             foreach (LightWeightControl lwc in mChilds)
             {

@@ -26,9 +26,9 @@ namespace LightWeightComponent
         private LightWeightControl ModalControl;
         
         /// <summary>
-        /// -1 means a message box is still waiting. -100 is set when the form closes while a modal
-        /// control is up. Any other value is the pressed button's Tag index, or 0 for a click on a
-        /// button-less box.
+        /// -1 means a message box is still waiting. -100 is set when the form closes or the waiter
+        /// flag is cleared while a modal control is up. Any other value is the pressed button's Tag
+        /// index, or 0 for a click on a button-less box.
         /// </summary>
         private int MessageBoxResult = -1;
         private long LastMouseDownTick;
@@ -52,6 +52,7 @@ namespace LightWeightComponent
             // Created at load rather than in the constructor, so it takes the form's loaded Width
             // and Height.
             BackBuffer = new Bitmap(Width, Height);
+            base.OnLoad(e);
         }
 
         protected override void OnClosed(EventArgs e)
@@ -268,7 +269,7 @@ namespace LightWeightComponent
                 else
                 {
                     // Clearing removes and disposes whatever control is modal, including a message
-                    // box.
+                    // box, whose waiting MsgBox then returns -100.
                     Childs.Remove(ModalControl);
                     if (ModalControl != null)
                     {
@@ -276,6 +277,7 @@ namespace LightWeightComponent
                         ModalControl.RefreshNotify(ModalControl);
                         ModalControl.Dispose();
                         ModalControl = null;
+                        MessageBoxResult = -100;
                         Invalidate();
                     }
                 }
@@ -375,13 +377,15 @@ namespace LightWeightComponent
                     }
                     else
                     {
-                        // One or two buttons take their size from the embedded images. If a
-                        // resource is missing, the button keeps its previous size.
+                        // One or two buttons take their size from the embedded images, copied so
+                        // they outlive their streams. If a resource is missing, the button keeps
+                        // its previous size.
                         using(System.IO.Stream fs0=System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream("LightWeightComponent.msgbox_btn_up.jpg"))
                         {
                             if(fs0!=null)
                             {
-                                Bitmap buttonImage=new Bitmap(fs0);
+                                Bitmap buttonImage;
+                                using(Bitmap loaded=new Bitmap(fs0)) buttonImage=new Bitmap(loaded);
                                 b1.ButtonImageNormal=buttonImage;
                                 b1.Width=b1.ButtonImageNormal.Width;
                                 b1.Height=b1.ButtonImageNormal.Height;
@@ -391,7 +395,8 @@ namespace LightWeightComponent
                         {
                             if(fs!=null)
                             {
-                                Bitmap buttonImage=new Bitmap(fs);
+                                Bitmap buttonImage;
+                                using(Bitmap loaded=new Bitmap(fs)) buttonImage=new Bitmap(loaded);
                                 b1.ButtonImageHighlighted=buttonImage;
                                 b1.Width=b1.ButtonImageHighlighted.Width;
                                 b1.Height=b1.ButtonImageHighlighted.Height;

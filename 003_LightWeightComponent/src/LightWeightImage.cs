@@ -63,6 +63,7 @@ namespace LightWeightComponent
         {
             if (!s.CanSeek)
             {
+                if (mBitmap != null) mBitmap.Dispose();
                 mBitmap = new Bitmap(s);
                 this.Width = mBitmap.Width;
                 this.Height = mBitmap.Height;
@@ -93,10 +94,10 @@ namespace LightWeightComponent
             // The decoded image is flattened into a plain Bitmap so painting needs no COM object;
             // mImage is released and nulled at the end, so the mImage branch in OnPaint is skipped
             // afterwards.
+            if (mBitmap != null) mBitmap.Dispose();
             mBitmap = new Bitmap(this.Width, this.Height);
 
             Graphics g = Graphics.FromImage(mBitmap);
-            IntPtr hdc = g.GetHdc();
 
             // Pixels the decoder leaves undrawn keep MaskingColor, which the color key set below
             // treats as transparent when UseColorMask is on.
@@ -106,6 +107,8 @@ namespace LightWeightComponent
             // not change the key until the next load.
             _ia.SetColorKey(MaskingColor, MaskingColor);
 
+            // The device context is taken only now: the Graphics refuses Clear while it is held.
+            IntPtr hdc = g.GetHdc();
             Rectangle r = new Rectangle(0, 0, this.Width, this.Height);
             mImage.Draw(hdc, ref r, IntPtr.Zero);
 
@@ -159,8 +162,8 @@ namespace LightWeightComponent
         }
 
         /// <summary>
-        /// Releases the base control first, then the bitmap; the Image setter does not dispose a
-        /// replaced bitmap.
+        /// Releases the base control first, then the bitmap and the image attributes; the Image
+        /// setter does not dispose a replaced bitmap.
         /// </summary>
         public override void Dispose()
         {
@@ -170,6 +173,12 @@ namespace LightWeightComponent
             {
                 this.mBitmap.Dispose();
                 this.mBitmap = null;
+            }
+
+            if (this._ia != null)
+            {
+                this._ia.Dispose();
+                this._ia = null;
             }
         }
 

@@ -69,7 +69,8 @@ namespace LightWeightComponent
 
         protected override void OnMouseUp(object obj, MouseEventArgs e)
         {
-            // Only a release inside the selector picks the option under it.
+            // Only a release inside an enabled selector picks the option under it.
+            if (!Enabled) return;
             if (Options.Length == 0 || e.X < 0 || e.X >= Width || e.Y < 0 || e.Y >= Height)
                 return;
 

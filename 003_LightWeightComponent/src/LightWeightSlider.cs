@@ -73,6 +73,8 @@ namespace LightWeightComponent
             this.Height = 40;
 
             ValueChanged = new Delegates.LightWeightValueChangedEventHandler(this.OnValueChanged);
+            // The knob and its label start at the initial value.
+            Value = mValue;
 
             _tmrAnimation = new Timer();
             _tmrAnimation.Interval = 20;
@@ -121,6 +123,7 @@ namespace LightWeightComponent
 
         protected override void OnMouseMove(Object obj, MouseEventArgs e)
         {
+            if (!Enabled) return;
             int offset = e.X - PrevX;
             PrevX = e.X;
             // The knob moves by the change since the previous move event and is clamped so it
@@ -151,6 +154,7 @@ namespace LightWeightComponent
         /// </summary>
         protected override void OnMouseUp(Object obj, MouseEventArgs e)
         {
+            if (!Enabled) return;
             if (_sliderPosition == _destinationPosition)
             {
                 this.Value = _displayValue;
@@ -185,11 +189,19 @@ namespace LightWeightComponent
                 brsFont.Dispose();
             }
 
-            // Disposing twice throws here, since the timer is set to null after the first call.
-            _tmrAnimation.Enabled = false;
+            if (brsMain != null)
+            {
+                brsMain.Dispose();
+            }
+
+            if (penMain != null)
+            {
+                penMain.Dispose();
+            }
 
             if (_tmrAnimation != null)
             {
+                _tmrAnimation.Enabled = false;
                 _tmrAnimation.Dispose();
             }
 

@@ -114,7 +114,8 @@ namespace LightWeightComponent
         protected override void OnMouseUp(object obj, MouseEventArgs e)
         {
             // Each tap restarts the animation; a tap during the animation leaves it running to the
-            // next rest position.
+            // next rest position. A disabled switch ignores taps.
+            if (!Enabled) return;
             _tmrAnimation.Enabled = true;
         }
 
@@ -130,11 +131,14 @@ namespace LightWeightComponent
                 _penHighlighted.Dispose();
             if (_penNormal != null)
                 _penNormal.Dispose();
+            if (_fntMain != null)
+                _fntMain.Dispose();
 
             _brsNormal = null;
             _brsHighlighted = null;
             _penNormal = null;
             _penHighlighted = null;
+            _fntMain = null;
             if (_tmrAnimation != null)
                 _tmrAnimation.Enabled = false;
             if (_tmrAnimation != null)

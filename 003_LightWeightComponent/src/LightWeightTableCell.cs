@@ -332,9 +332,9 @@ namespace LightWeightComponent
                     _TextBitmap.Dispose();
                 }
 
-                // The bitmap is sized from the rounded-down measured size, so text is only
-                // rendered once and later paints just copy pixels.
-                _TextBitmap = new Bitmap((int)TextSize.Width, (int)TextSize.Height);
+                // The bitmap is sized from the rounded-down measured size, at least 1 px for an
+                // empty text, so text is only rendered once and later paints just copy pixels.
+                _TextBitmap = new Bitmap(Math.Max(1, (int)TextSize.Width), Math.Max(1, (int)TextSize.Height));
 
                 using (Graphics gfx = Graphics.FromImage(_TextBitmap))
                 {
@@ -455,7 +455,7 @@ namespace LightWeightComponent
                     _DescBitmap.Dispose();
                 }
 
-                _DescBitmap = new Bitmap((int)DescSize.Width, (int)DescSize.Height);
+                _DescBitmap = new Bitmap(Math.Max(1, (int)DescSize.Width), Math.Max(1, (int)DescSize.Height));
 
                 using (Graphics gfx = Graphics.FromImage(_DescBitmap))
                 {
@@ -633,6 +633,8 @@ namespace LightWeightComponent
                 }
                 else if (EnableTextWrap)
                 {
+                    // Wrapping may have been turned on after Text was set: the lines are built now.
+                    if (_drawTextList.Count == 0) ResetTextInfo();
                     _textDraw.X = this.Left + 10;
 
                     // With no description the wrapped title block is centred vertically; otherwise
@@ -699,6 +701,7 @@ namespace LightWeightComponent
 
                     if (EnableDiscriptionWrap)
                     {
+                        if (_drawDescList.Count == 0) ResetDescriptionInfo();
                         _descDraw.X = this.Left + 10;
 
                         // With no title the wrapped description is centred vertically; otherwise
@@ -714,7 +717,7 @@ namespace LightWeightComponent
 
                         for (int i = 0; i < _drawDescList.Count; i++)
                         {
-                            if (this.Enabled && this.Selected)
+                            if (EnableSelect && this.Selected)
                             {
                                 e.Graphics.DrawString(_drawDescList[i], _descFont,
                                     SelectedDescForegroundBrush, _descDraw.X + DescAlignmentOffset, _descDraw.Y + this.DescSize.Height * i + LineSpace * i);
@@ -728,7 +731,7 @@ namespace LightWeightComponent
                     }
                     else
                     {
-                        if (this.Enabled && this.Selected)
+                        if (EnableSelect && this.Selected)
                         {
                             e.Graphics.DrawString(this.Description, _descFont, SelectedDescForegroundBrush,
                                 this.Left + 15 + DescAlignmentOffset, this.Top + this.Height - DescSize.Height - 5);
@@ -767,8 +770,7 @@ namespace LightWeightComponent
 
                 if (r.IntersectsWith(e.ClipRectangle))
                 {
-                    e.ClipRectangle.Intersect(c.GetRenderRectangle());
-                    c.OnPaint(e);
+                    c.OnPaint(new PaintEventArgs(e.Graphics, Rectangle.Intersect(e.ClipRectangle, r)));
                 }
             }
 
@@ -808,17 +810,16 @@ namespace LightWeightComponent
                     this.Selected = false;
                 }
 
-                if (EnableSelect)
+                if (EnableSelect && this.Select != null)
                 {
-                    // Select is invoked without a null check; it has no default handler, so it
-                    // must be assigned before a press is released on an unchecked cell.
+                    // Select has no default handler: a cell outside a table may have none.
                     this.Select(this, 0);
                 }
             }
         }
 
         /// <summary>
-        /// Releases the fonts, brushes, pen and cached bitmaps owned by the cell, then clears them
+        /// Releases the fonts, brushes, pens and cached bitmaps owned by the cell, then clears them
         /// so a second call does nothing.
         /// </summary>
         public override void Dispose()
@@ -850,6 +851,26 @@ namespace LightWeightComponent
                 ArrowPen.Dispose();
             }
 
+            if (LinePen != null)
+            {
+                LinePen.Dispose();
+            }
+
+            if (SelectedBackgroundBrush != null)
+            {
+                SelectedBackgroundBrush.Dispose();
+            }
+
+            if (SelectedTextForegroundBrush != null)
+            {
+                SelectedTextForegroundBrush.Dispose();
+            }
+
+            if (SelectedDescForegroundBrush != null)
+            {
+                SelectedDescForegroundBrush.Dispose();
+            }
+
             if (_TextBitmap != null)
             {
                 _TextBitmap.Dispose();
@@ -867,6 +888,10 @@ namespace LightWeightComponent
             _descFont = null;
 
             ArrowPen = null;
+            LinePen = null;
+            SelectedBackgroundBrush = null;
+            SelectedTextForegroundBrush = null;
+            SelectedDescForegroundBrush = null;
             _TextBitmap = null;
             _DescBitmap = null;
         }

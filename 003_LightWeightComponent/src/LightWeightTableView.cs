@@ -69,9 +69,8 @@ namespace LightWeightComponent
                     continue;
                 c.Top = TableCellsHeight + TableHeaderHeight;
                 TableCellsHeight += c.Height;
-                // With no cells left the loop never runs and Height keeps its old value.
-                Height = TableCellsHeight + TableHeaderHeight + TableFooterHeight;
             }
+            Height = TableCellsHeight + TableHeaderHeight + TableFooterHeight;
         }
 
         public override void OnPaint(PaintEventArgs e)

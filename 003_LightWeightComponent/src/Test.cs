@@ -51,8 +51,7 @@ namespace LightWeightComponent
             cell1.setControl(sw);
 
             LightWeightSlider slider = new LightWeightSlider();
-            // This sets the switch's text again; the slider gets no text here.
-            sw.Text = "Value";
+            slider.Text = "Value";
             LightWeightTableCell cell2 = new LightWeightTableCell();
             cell2.Text = "슬라이더";
             cell2.setControl(slider);

@@ -57,6 +57,36 @@ public class ControlTests : HostForm
     }
 
     [Fact]
+    public void L2_MsgBoxReturnsMinus100WhenTheWaiterIsClearedOrTheFormClosesOverIt()
+    {
+        Func<Action, int> box = act =>
+        {
+            Ui.When(() => Ui.Field<List<LightWeightControl>>(form, "Childs").Any(c => c.Name == "MsgBox"), act);
+            // Ends, with -2, a wait that nothing else ends.
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            Ui.When(() => watch.ElapsedMilliseconds > 3000, () => typeof(LightWeightForm)
+                .GetField("MessageBoxResult", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(form, -2));
+            return form.MsgBox("제목", "내용", null, "예", "아니오");
+        };
+
+        Assert.Equal(-100, box(() => form.ShowWaiter = false));
+        Assert.Equal(-100, box(() => { form.ShowWaiter = true; form.Close(); }));
+    }
+
+    [Fact]
+    public void L1_FormRaisesLoad()
+    {
+        bool loaded = false;
+        using (var f = new LightWeightForm())
+        {
+            f.Load += delegate { loaded = true; };
+            f.Show();
+            f.Close();
+        }
+        Assert.True(loaded);
+    }
+
+    [Fact]
     public void L3_SwitchTapAnimatesToTheOtherSideAndThenRaisesValueChanged()
     {
         var sw = Host(new LightWeightSwitch(), 100, 100);
@@ -78,9 +108,14 @@ public class ControlTests : HostForm
     public void L4_SliderDragGlidesToTheRoundedValueAndRaisesValueChanged()
     {
         var slider = Host(new LightWeightSlider(), 100, 100);
-        slider.Value = 0;
         var values = new List<int>();
         slider.ValueChanged += (o, v) => values.Add(v);
+        // A tap on a new slider keeps its first value, 127.
+        Ui.Tap(form, 110, 120);
+        Assert.True(Ui.WaitFor(() => values.Count > 0));
+        Assert.Equal(127, slider.Value);
+        slider.Value = 0;
+        values.Clear();
 
         // The 150 px track less the 38 px knob leaves 112 px for 0..255: 57 px is 129.8, shown as 130.
         Ui.Drag(form, 110, 120, 167, 120, 3);
@@ -106,8 +141,45 @@ public class ControlTests : HostForm
         Assert.Equal(1, selector.SelectedIndex);
     }
 
-    /// <summary>The columns of a painted text box that hold text, as (first, last).</summary>
-    static Tuple<int, int> PaintedColumns(LightWeightTextBox tb)
+    [Fact]
+    public void L7_ReleaseOnACellWithoutSelectHandlerOrOnADisabledButtonRaisesNothing()
+    {
+        var cell = Host(new LightWeightTableCell(), 0, 100);
+        var button = new LightWeightButton { Enabled = false };
+        button.Text = "끔";
+        bool pressed = false;
+        button.Press += o => pressed = true;
+        cell.setControl(button);
+
+        Ui.Tap(form, 50, 140);
+        Ui.Tap(form, 400, 140);
+        Ui.Pause(300);
+        Assert.False(pressed);
+    }
+
+    [Fact]
+    public void L7_CellsTakeEmptyTextsAndLateWrapAndAnEmptiedTableKeepsHeaderAndFooter()
+    {
+        LightWeightConfiguration.UseTextRendering = true;
+        try
+        {
+            new LightWeightButton().Text = "";
+            new LightWeightTableCell { Text = "", Description = "" };
+        }
+        finally { LightWeightConfiguration.UseTextRendering = false; }
+
+        var cell = new LightWeightTableCell { Text = "제목", DelimiterType = LightWeightTableCell.CellDelimiterType.None };
+        cell.EnableTextWrap = true;
+        Assert.InRange(PaintedColumns(cell).Item1, 10, 20);
+
+        var table = new LightWeightTableView();
+        table.Add(cell);
+        table.Remove(cell);
+        Assert.Equal(160, table.Height);
+    }
+
+    /// <summary>The columns of a painted control that hold text, as (first, last).</summary>
+    static Tuple<int, int> PaintedColumns(LightWeightControl tb)
     {
         using (var bmp = new Bitmap(480, 800))
         using (Graphics g = Graphics.FromImage(bmp))

@@ -60,12 +60,20 @@ public class RuleTests : HostForm
         Ui.Pause(30);
         Ui.Mouse(form, "OnMouseUp", 20, 20);
         Ui.Tap(form, 30, 30);
+        // Cancelled again, then a press beside the child: the child is no longer captured.
+        Ui.Mouse(form, "OnMouseDown", 10, 10);
+        panel.CancelTouchTransaction(true);
+        Ui.Pause(30);
+        Ui.Mouse(form, "OnMouseUp", 10, 10);
+        Ui.Tap(form, 70, 70);
 
         Assert.Equal(new[]
         {
             "child down 10,10", "panel down 10,10",
             "panel move 20,20", "panel up 20,20",
             "child down 30,30", "panel down 30,30", "child up 30,30", "panel up 30,30",
+            "child down 10,10", "panel down 10,10", "panel up 10,10",
+            "panel down 70,70", "panel up 70,70",
         }, log);
     }
 
