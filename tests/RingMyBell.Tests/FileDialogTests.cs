@@ -39,14 +39,16 @@ public class FileDialogTests : Device
     /// OK on a device file in the dialog on a model. MessageControl, when it comes, gets choice
     /// (1 myBell copy, 2 copy under its name, 3 use/rename, 4 cancel); message boxes are answered
     /// Yes, or Cancel for the overwrite question when keep is set. Returns the messages shown.
+    /// With gone, the file is removed once listed, before OK.
     /// </summary>
-    List<string> Pick(string model, string file, int choice, bool keep = false)
+    List<string> Pick(string model, string file, int choice, bool keep = false, bool gone = false)
     {
         Model(model);
         var dialog = new FrmFileDialog(new[] { ".mp3", ".pkg" }, ShowMain());
         dialog.Show();
         Open(dialog, Path.GetDirectoryName(Unix(file)).Replace('/', '\\'));
         Select(dialog, Path.GetFileName(Unix(file)));
+        if (gone) File.Delete(Unix(file));
         return Ui.AnswerMessages(() =>
         {
             TapButton(dialog, "pbBtnOK");
@@ -188,5 +190,13 @@ public class FileDialogTests : Device
         Assert.Equal(Folder + @"\a.pkg", CurrentRingtone());
         Assert.True(File.Exists(Unix(Folder + @"\a.pkg")));
         Assert.False(File.Exists(Unix(a)));
+    }
+
+    [Fact]
+    public void AFailedCopySetsNoRingtone()
+    {
+        // The listed file is gone by OK (taken away with its card): its copy fails.
+        Assert.Equal(new[] { "복사에 실패하였습니다. 남은 공간이 충분하지 않거나 읽기전용 파일인지 확인해주세요." }, Pick(Skt, MakeFile(Folder + @"\a.mp3"), 2, gone: true));
+        Assert.Equal(@"\windows\Ring.wma", CurrentRingtone());
     }
 }

@@ -98,6 +98,17 @@ public class MainTests : Device
     }
 
     [Fact]
+    public void APreviewThatEndsByItselfRepaintsThePlayImage()
+    {
+        SetRingtone(MakeFile(Folder + @"\ring.wma"));
+        frmMain main = ShowMain();
+        bool repainted = false;
+        main.Paint += delegate { repainted = !main.isSteelPlaying; };
+        TapButton(main, "pbBtnPlay");
+        Assert.True(Ui.WaitFor(() => repainted, 3000));
+    }
+
+    [Fact]
     public void R6_ExitImageStopsThePreviewAndClosesAndTheExitMenuEndsTheProgram()
     {
         SetRingtone(MakeFile(Folder + @"\ring.wma", 48000));

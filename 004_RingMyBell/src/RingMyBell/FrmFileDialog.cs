@@ -471,6 +471,7 @@ namespace RingMyBell
 				else if(DeviceOemModel.getDeviceModel().Nick != DeviceOemModel.DeviceNick.SHOWOMNIA && directoryChk ==false)
 				{
 					string company = "skt";
+					choiceFlag = true;
 					fd = new RingMyBell.MessageControl(this,fi, company);
 					fd.Parent = this; 					
 					fd.BringToFront();					
@@ -596,6 +597,7 @@ namespace RingMyBell
 						fd.Dispose();
 						MessageBox.Show("복사에 실패하였습니다. 남은 공간이 충분하지 않거나 읽기전용 파일인지 확인해주세요.");
 						Close();
+						return;
 					}									
 					break;
 				case(2): //pkg 변환
@@ -644,6 +646,7 @@ namespace RingMyBell
 						fd.Dispose();
 						MessageBox.Show("복사에 실패하였습니다. 남은 공간이 충분하지 않거나 읽기전용 파일인지 확인해주세요.");
 						Close();
+						return;
 					}
 					break;
 				case 3:
@@ -683,6 +686,7 @@ namespace RingMyBell
 						fd.Dispose();
 						MessageBox.Show("복사에 실패하였습니다. 남은 공간이 충분하지 않거나 읽기전용 파일인지 확인해주세요.");
 						Close();
+						return;
 					}
 						break;
 				case 4:
@@ -691,7 +695,8 @@ namespace RingMyBell
 					fd.Dispose();
 					break;
 				}
-				// 4 only closes the dialog, so no ringtone is requested.
+				// 4 only closes the dialog, and a failed copy or move returns above, so neither requests
+				// a ringtone.
 				if (choiceNum < 4)
 				{
 					Ringtone.setCurrentRingTone(dest);

@@ -105,6 +105,8 @@ namespace RingMyBell
         /// </summary>
         private void SetBtnImage(ref LightWeightButton lwb, string imgUpName, string imgDownName)
         {
+            // A toggle's new images replace the old ones, which are released below.
+            System.Drawing.Bitmap oldUp = lwb.ButtonImageNormal, oldDown = lwb.ButtonImageHighlighted;
             using (Stream ssUp = GetImageStream(imgUpName))
             {
                 lwb.ButtonImageNormal = new System.Drawing.Bitmap(ssUp);
@@ -117,6 +119,8 @@ namespace RingMyBell
                 lwb.ButtonImageHighlighted = new System.Drawing.Bitmap(ssDown);
                 ssDown.Close();
             }
+            if (oldUp != null) oldUp.Dispose();
+            if (oldDown != null) oldDown.Dispose();
         }
 
         /// <summary>
@@ -138,6 +142,7 @@ namespace RingMyBell
                                 f = new frmMain();
                                 f.LoadConfiguration();
                                 string tmpMp3 = f.regxmlVal;
+                                f.Dispose();
                                 
                                 if (choiceCheckd) // 체크 버튼의 선택값이 변했을 경우만 갱신
                                 {

@@ -180,15 +180,14 @@ namespace RingMyBell
 
             //look up shellex key.
             shellexKey = fileTypeKey.OpenSubKey(_shellex, true);
-            if (shellexKey == null) return;
+            if (shellexKey == null) { fileTypeKey.Close(); return; }
 
             //look up ContextMenuHandler key
             contextMenuHandlersKey = shellexKey.OpenSubKey(_contextMenuHandlers, true);
-            if (contextMenuHandlersKey == null) return;
+            if (contextMenuHandlersKey == null) { shellexKey.Close(); fileTypeKey.Close(); return; }
                         
-            // DeleteSubKey without a flag throws when the subkey is absent, so removing an entry
-            // that was never added raises an exception.
-            contextMenuHandlersKey.DeleteSubKey(_contextMenu);
+            // Like a missing key above, an entry that was never added is no error; the keys are closed.
+            contextMenuHandlersKey.DeleteSubKey(_contextMenu, false);
 
             //flush to make sure it is written.
             contextMenuHandlersKey.Flush();

@@ -501,14 +501,24 @@ namespace RingMyBell
 
 			isSteelPlaying = false;
 			SndClose(hSound);
+			// The play image (here and in the file dialog over this form) is repainted from the UI
+			// thread; a form already closed needs none.
+			try
+			{
+				BeginInvoke(new EventHandler(delegate { foreach (Form f in Application.OpenForms) f.Invalidate(); }));
+			}
+			catch(InvalidOperationException)
+			{
+			}
 		}
 		private void playMusicAPI(string MusicFile)
 		{
 			isIntevalChk = false;
 			// Calls less than 1000 ms after the last play or stop are ignored. For example, with a
 			// TickCount of 5400 and a SafetyInterval of 5000, 400 < 1000, so the method returns
-			// with isIntevalChk still false and the caller shows no pressed state.
-			if((Environment.TickCount - SafetyInterval) < 1000)
+			// with isIntevalChk still false and the caller shows no pressed state. The difference is
+			// taken unsigned, so it stays right once the tick count wraps negative after ~24.9 days.
+			if((uint)(Environment.TickCount - SafetyInterval) < 1000)
 			{
 				return;
 			}
@@ -532,7 +542,7 @@ namespace RingMyBell
 		private void stopMusicAPI()
 		{
 			isIntevalChk = false;
-			if((Environment.TickCount - SafetyInterval) < 1000)
+			if((uint)(Environment.TickCount - SafetyInterval) < 1000)
 			{
 				return;
 			}
