@@ -1,6 +1,6 @@
 // The device's state that HyperTouch reads and watches: counts of missed calls and unread
 // messages from the registry (SystemState.cs says where), and SystemState instances that raise
-// Changed when the property they watch is set.
+// Changed when the property they watch is set, until they are disposed.
 using System;
 using System.Collections.Generic;
 using Microsoft.Win32;
@@ -16,7 +16,7 @@ namespace Microsoft.WindowsMobile.Status
 
     public delegate void ChangeEventHandler(object sender, ChangeEventArgs args);
 
-    public sealed partial class SystemState
+    public sealed partial class SystemState : IDisposable
     {
         static readonly List<WeakReference> watchers = new List<WeakReference>();
         readonly SystemProperty property;
@@ -29,6 +29,12 @@ namespace Microsoft.WindowsMobile.Status
         }
 
         public event ChangeEventHandler Changed;
+
+        /// <summary>Stops watching: Changed is raised no more.</summary>
+        public void Dispose()
+        {
+            lock (watchers) watchers.RemoveAll(w => w.Target == this);
+        }
 
         static void Notify(SystemProperty property, object value)
         {

@@ -1,9 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using HyperTouch;
+using Microsoft.WindowsMobile.Status;
 using Xunit;
+using FileDialog = HyperTouch.FileDialog;
 
 /// <summary>Long-press popups and the item forms (H5, H6), through HyperTouchMain and its forms.</summary>
 public class ItemTests : IDisposable
@@ -83,11 +86,13 @@ public class ItemTests : IDisposable
         device.Config(Device.Options + Device.App(0, "a", "a.exe"));
         device.Start();
         item a = device.Find("a");
+        a.image = "\\images\\a.png";
         Ui.When(() => Open<frmEditItem>() != null, () =>
         {
             frmEditItem edit = Open<frmEditItem>();
             Ui.Field<TextBox>(edit, "txtName").Text = "새 이름";
             Ui.Field<TrackBar>(edit, "tbRed").Value = 200;
+            Ui.Field<Button>(edit, "btnRemoveIcon").PerformClick();
             edit.Close();
         });
 
@@ -95,6 +100,7 @@ public class ItemTests : IDisposable
 
         Assert.Equal("새 이름", a.name);
         Assert.StartsWith("200:", a.rgb);
+        Assert.Equal("", a.image);
         Assert.Contains("DisplayName=\"새 이름\"", Saved());
     }
 
@@ -111,6 +117,7 @@ public class ItemTests : IDisposable
             frmEditItem edit = Open<frmEditItem>();
             Ui.Pause(500);
             opening = warned.ToArray();
+            Ui.Field<TrackBar>(edit, "tbRed").Value = 200;
             Ui.Field<TextBox>(edit, "txtName").Text = "";
             Ui.Field<TrackBar>(edit, "tbRed").Focus();
             Ui.Pause(500);
@@ -122,6 +129,8 @@ public class ItemTests : IDisposable
         Assert.Empty(opening);
         Assert.Contains("이름을 입력해주세요", warned);
         Assert.Equal("a", a.name);
+        // The warning gave the focus back: the slider kept its edit.
+        Assert.StartsWith("200:", a.rgb);
     }
 
     [Fact]
@@ -214,7 +223,7 @@ public class ItemTests : IDisposable
         bool made = !Directory.Exists(favorites);
         Directory.CreateDirectory(favorites);
         for (int i = 0; i < 12; i++)
-            File.WriteAllText(favorites + "/site" + i.ToString("00") + ".url", "[InternetShortcut]\r\nIconIndex=0\r\nURL=http://site" + i + ".example/\r\n");
+            File.WriteAllText(favorites + "/site" + i.ToString("00") + ".url", "[InternetShortcut]\r\nIconIndex=0\r\nURL=http://site" + i + ".example/?a=1&b=2\r\n");
         File.WriteAllText(favorites + "/broken.url", "[InternetShortcut]\r\n");
         try
         {
@@ -246,7 +255,7 @@ public class ItemTests : IDisposable
             Assert.DoesNotContain("broken", listed);
             Assert.Equal(0, hovered);
             Assert.InRange(scrolled, 1, 12 * 90 - 660);
-            Assert.Equal("http://site" + int.Parse(listed[0].Substring(4)) + ".example/", device.Find(listed[0]).path);
+            Assert.Equal("http://site" + int.Parse(listed[0].Substring(4)) + ".example/?a=1&b=2", device.Find(listed[0]).path);
             Assert.Equal(ItemType.bookmark, device.Find(listed[1]).type);
         }
         finally
@@ -254,5 +263,69 @@ public class ItemTests : IDisposable
             foreach (string f in Directory.GetFiles(favorites, "*.url")) File.Delete(f);
             if (made) Directory.Delete(favorites);
         }
+    }
+    [Fact]
+    public void H6_APickerMadeWithoutTheMainScreenIsDisposedCleanly()
+    {
+        using (new frmAddItem()) { }
+    }
+
+    [Fact]
+    public void TheFileDialogClosesWithAMessageWhenAFolderPickedIsGone()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "filedialog" + Environment.TickCount);
+        Directory.CreateDirectory(dir + "/gone");
+        List<string> said = null;
+        try
+        {
+            using (var dialog = new FileDialog(dir))
+            {
+                Ui.When(() => dialog.Visible, () =>
+                {
+                    Directory.Delete(dir + "/gone");
+                    try { said = Ui.AnswerMessages(() => Ui.Field<ListBox>(dialog, "lstFiles").SelectedIndex = 1, null, 1); }
+                    finally { dialog.Close(); }
+                });
+                dialog.ShowDialog();
+                Assert.Null(dialog.getFileName());
+            }
+        }
+        finally { Directory.Delete(dir, true); }
+        Assert.StartsWith("디렉토리 정보가 잘못 전달되었습니다.", Assert.Single(said));
+    }
+
+    /// <summary>Keeps the call and message watchers of the form T that opens next, then closes it.</summary>
+    static void KeepWatchers<T>(List<SystemState> kept, string call, string messages, Func<T, bool> ready = null) where T : Form
+    {
+        Ui.When(() => Open<T>() != null && (ready == null || ready(Open<T>())), () =>
+        {
+            T form = Open<T>();
+            kept.Add(Ui.Field<SystemState>(form, call));
+            kept.Add(Ui.Field<SystemState>(form, messages));
+            form.Close();
+        });
+    }
+
+    [Fact]
+    public void ClosedScreensStopWatchingCallsAndMessages()
+    {
+        device.Config(Device.Options + Device.App(0, "a", "a.exe"));
+        HyperTouchMain main = device.Start();
+        var kept = new List<SystemState>();
+        KeepWatchers<frmEditItem>(kept, "_incomingCallState", "_incomingSmsState");
+        device.LongPress(device.Where(device.Find("a")), 4);
+        KeepWatchers<frmAddItem>(kept, "_incomingCallState", "_incomingSmsState", f => Ui.Field<bool>(f, "ItemLoaded"));
+        main.showItemDialog(ItemType.contact);
+        KeepWatchers<FileDialog>(kept, "_incomingCallState", "_incomingMessageState");
+        using (var dialog = new FileDialog(Device.Dir)) dialog.ShowDialog();
+        KeepWatchers<frmOptions>(kept, "_phoneState", "_smsState");
+        device.Settle();
+        device.Tap(device.Find("Options"));
+        Assert.True(Ui.WaitFor(() => kept.Count == 8 && !Application.OpenForms.OfType<frmOptions>().Any()));
+
+        bool raised = false;
+        foreach (SystemState state in kept) state.Changed += delegate { raised = true; };
+        foreach (SystemProperty property in Enum.GetValues(typeof(SystemProperty))) SystemState.SetDeviceState(property, 1);
+        Assert.False(raised);
     }
 }

@@ -169,6 +169,27 @@ public class MainScreenTests : IDisposable
     }
 
     [Fact]
+    public void H7_TheInfoAreaIsNeverBlittedHalfDrawnWhileTheRefreshRedrawsIt()
+    {
+        HyperTouchMain main = device.Start();
+        Configuration.LeftTopItem = (int)Configuration.TopItems.DateTime;
+        bool stop = false;
+        // The 5 s refresh's thread, many times over.
+        var threads = Enumerable.Range(0, 4).Select(i => new System.Threading.Thread(() => { while (!stop) main.UpdateInformation(); })).ToList();
+        threads.ForEach(t => t.Start());
+        int blank = 0, top = main.RenderingTop + (main.InformationAreaHeight - main.bmLeftText.Height) / 2;
+        for (var watch = System.Diagnostics.Stopwatch.StartNew(); watch.ElapsedMilliseconds < 3000; )
+        {
+            main.Refresh();
+            using (Bitmap left = main.bmVirtual.Clone(new Rectangle(15, top, 105, 48), main.bmVirtual.PixelFormat))
+                if (Lit(left, c => c.R > 150) == 0) blank++;
+        }
+        stop = true;
+        threads.ForEach(t => t.Join());
+        Assert.Equal(0, blank);
+    }
+
+    [Fact]
     public void H8_TheTodayWallpaperIsDrawnBehindTheGridAndThePinnedRowsOverIt()
     {
         string wall = Path.GetTempFileName();

@@ -85,12 +85,12 @@ public class RuleTests : IDisposable
         Assert.Equal(" -service SMS", plain.Arguments);
 
         using (RegistryKey rai = Registry.LocalMachine.CreateSubKey(@"Software\Microsoft\Shell\Rai\:MSINBOX"))
-            rai.SetValue("1", "tmail.exe -inbox");
+            rai.SetValue("1", "tmail.exe -service MMS");
         try
         {
             var alias = Resolve(main, ":MSINBOX");
             Assert.Equal("tmail.exe", alias.FileName);
-            Assert.Equal("-inbox", alias.Arguments);
+            Assert.Equal("-service MMS", alias.Arguments);
         }
         finally { Registry.LocalMachine.DeleteSubKeyTree(@"Software\Microsoft\Shell\Rai", false); }
     }

@@ -35,6 +35,8 @@ namespace HyperTouch
 		private SystemState _incomingMessageState;
 
 		private string _baseDirectory;
+		// The entries before this index are "[..]" and the directories.
+		private int _directoryCount;
 	
 		#region Dispose
 		protected override void Dispose( bool disposing )
@@ -45,6 +47,8 @@ namespace HyperTouch
 				{
 					components.Dispose();
 				}
+				if (_incomingCallState != null) _incomingCallState.Dispose();
+				if (_incomingMessageState != null) _incomingMessageState.Dispose();
 			}
 			base.Dispose( disposing );
 		}
@@ -203,11 +207,23 @@ namespace HyperTouch
 				lstFiles.Items.Add("[..]");
 			
 			// Directories and files are each sorted by name. Directories are listed first, wrapped
-			// in brackets, so that selection can tell them apart from files.
-			DirectoryInfo[] dirs = di.GetDirectories();
+			// in brackets; selection tells them apart from files by their place in the list.
+			DirectoryInfo[] dirs;
+			try
+			{
+				dirs = di.GetDirectories();
+			}
+			catch
+			{
+				lstFiles.EndUpdate();
+				MessageBox.Show("디렉토리 정보가 잘못 전달되었습니다." + directory);
+				Close();
+				return;
+			}
 			Array.Sort(dirs, _sc);
 			foreach (DirectoryInfo e in dirs)
 				lstFiles.Items.Add("[" + e.Name + "]");
+			_directoryCount = lstFiles.Items.Count;
 
 			{
 				FileInfo[] files = di.GetFiles(Filter);
@@ -282,10 +298,9 @@ namespace HyperTouch
 
 		private void lstFiles_SelectedIndexChanged(object sender, System.EventArgs e)
 		{
-			if (lstFiles.Text.StartsWith("["))
+			if (lstFiles.SelectedIndex >= 0 && lstFiles.SelectedIndex < _directoryCount)
 			{
-				// The brackets are stripped from the entry. A file name that begins with "[" would
-				// also be treated as a directory here.
+				// The brackets are stripped from the entry.
 				String dirName = lstFiles.Text.Substring(1, lstFiles.Text.Length - 2);
 				if (dirName == "..")
 					gotoDirectory(di.Parent.FullName);

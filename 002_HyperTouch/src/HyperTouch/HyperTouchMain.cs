@@ -1358,6 +1358,8 @@ namespace HyperTouch
 			{
 				DateTime now = DateTime.Now;
 				Configuration.TopItems itm = (Configuration.TopItems)Configuration.LeftTopItem;
+				// OnPaint blits the header bitmaps on the UI thread: each is drawn holding its lock.
+				lock (bmLeftText)
 				switch (itm)
 				{
 					case Configuration.TopItems.Date:
@@ -1395,6 +1397,7 @@ namespace HyperTouch
 				Thread.Sleep(10);
 
 				itm = (Configuration.TopItems)Configuration.RightTopItem;
+				lock (bmRightText)
 				switch (itm)
 				{
 					case Configuration.TopItems.Date:
@@ -1866,8 +1869,8 @@ namespace HyperTouch
 			}
 			if ((animating == AnimationType.none) || (animating == AnimationType.scroll))
 			{
-				SpeedBlit.Helpers.Blit(pixDst, bmLeftText, 15, RenderingTop + (InformationAreaHeight - bmLeftText.Height) / 2);
-				SpeedBlit.Helpers.Blit(pixDst, bmRightText, 480 - 105 - 15, RenderingTop + (InformationAreaHeight - bmRightText.Height) / 2);
+				lock (bmLeftText) SpeedBlit.Helpers.Blit(pixDst, bmLeftText, 15, RenderingTop + (InformationAreaHeight - bmLeftText.Height) / 2);
+				lock (bmRightText) SpeedBlit.Helpers.Blit(pixDst, bmRightText, 480 - 105 - 15, RenderingTop + (InformationAreaHeight - bmRightText.Height) / 2);
 				int currentLocation = 0;
 				if (items.currentParent != null)
 				{

@@ -356,7 +356,7 @@ namespace HyperTouch
 						string val = (string)rkAdd.GetValue("1");
 						if (val != null)
 						{
-							string[] ss = val.Split(' ');
+							string[] ss = val.Split(new char[] { ' ' }, 2);
 							if (ss.Length > 1)
 							{
 								psi.FileName = ss[0];
@@ -480,9 +480,9 @@ namespace HyperTouch
 				// The device's shell takes a quoted file name; Process.Start here wants it bare.
 				psi.FileName = psi.FileName.Trim('"');
 				_currentProcess = Process.Start(psi);
-				Thread _thread = new Thread(new ThreadStart(WaitProcess));
+				Thread _thread = new Thread(new ParameterizedThreadStart(WaitProcess));
 				_ThreadQueue.Add(_thread);
-				_thread.Start();
+				_thread.Start(_currentProcess);
 				
 			}
 			catch (System.IO.FileNotFoundException e)
@@ -509,14 +509,16 @@ namespace HyperTouch
 		/// <summary>
 		/// 프로세스 대기시킴
 		/// </summary>
-		void WaitProcess()
+		void WaitProcess(object process)
 		{
-			Process p = this._currentProcess;
+			// Null when the shell handed the item to a program already running.
+			Process p = (Process)process;
 			ProcessEndNotifier pen = new ProcessEndNotifier(NotifyProcessEnd);
-			while (!p.HasExited)
+			while (p != null && !p.HasExited)
 			{
 				Thread.Sleep(100);
 			}
+			if (p != null) p.Dispose();
 			this.Invoke(pen);
 			_ThreadQueue.Remove(Thread.CurrentThread);
 		}

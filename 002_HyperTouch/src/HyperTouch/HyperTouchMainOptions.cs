@@ -416,10 +416,6 @@ namespace HyperTouch
 				if (i.type == ItemType.executable)
 				{
                     i.icn = IconHelper.Utils.GetFileIcon(i.fullname);
-                    if (i.icn == null)
-                    {
-                        return;
-                    }
                     i.PngIcon = null;
 				}
 				else if (i.type == ItemType.folder)

@@ -73,6 +73,8 @@ namespace HyperTouch
                 components.Dispose();
             releaseResource();
             clearItems();
+            if (_incomingCallState != null) _incomingCallState.Dispose();
+            if (_incomingSmsState != null) _incomingSmsState.Dispose();
             base.Dispose(disposing);
         }
 
@@ -157,7 +159,7 @@ namespace HyperTouch
         void releaseResource()
         {
             // The parent's bitmap is left alone because the main screen still draws into it.
-            if (bmVirtual != parent.bmVirtual)
+            if (bmVirtual != null && (parent == null || bmVirtual != parent.bmVirtual))
             {
                 bmVirtual.Dispose();
                 bmVirtual = null;
@@ -486,7 +488,7 @@ namespace HyperTouch
                         // Executables are stored quoted. Shortcuts are replaced by their target,
                         // and a shortcut whose target can't be read is skipped.
                         execPath = "\"" + f.FullName + "\"";
-                        if (f.Extension == ".lnk")
+                        if (f.Extension.ToLower() == ".lnk")
                         {
                             StringBuilder sb = new StringBuilder(f.FullName);
                             System.Text.StringBuilder psb = Welritro.ShortcutHelper.GetExeFilePath(sb);
@@ -538,10 +540,11 @@ namespace HyperTouch
                         {
                             sline = sr.ReadLine();
                         } while (!sr.EndOfStream && sline.StartsWith("URL=") == false);
-                        if (sline.StartsWith("URL=") == false)
+                        sr.Close();
+                        if (sline == null || sline.StartsWith("URL=") == false)
                             continue;
-                        string[] aoline = sline.Split('=');
-                        // Takes the second '='-separated field of that line.
+                        string[] aoline = sline.Split(new char[] { '=' }, 2);
+                        // Takes everything after the first '=' of that line.
                         execPath = aoline[1];
                     }
                     try

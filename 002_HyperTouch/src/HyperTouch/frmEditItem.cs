@@ -56,12 +56,16 @@ namespace HyperTouch
             _incomingSmsState.Changed += new ChangeEventHandler(_incomingCallState_Changed);
         }
 
+        bool activated;
+
         /// <summary>
-        /// Runs on every activation, not once, so the sliders reload from itm.rgb each time the
-        /// form regains focus.
+        /// Runs on the first activation only, so the name and sliders keep their unsaved edits
+        /// when a message box or the file dialog gives the focus back.
         /// </summary>
         protected override void OnActivated(EventArgs e)
         {
+            if (activated) return;
+            activated = true;
             if (itm.name != null)
             {
                 this.txtName.Text = itm.name;
@@ -177,6 +181,8 @@ namespace HyperTouch
             {
                 components.Dispose();
             }
+            if (disposing && _incomingCallState != null) _incomingCallState.Dispose();
+            if (disposing && _incomingSmsState != null) _incomingSmsState.Dispose();
             base.Dispose(disposing);
         }
 
@@ -281,6 +287,7 @@ namespace HyperTouch
             this.btnRemoveIcon.Size = new System.Drawing.Size(124, 40);
             this.btnRemoveIcon.TabIndex = 12;
             this.btnRemoveIcon.Text = "제거";
+            this.btnRemoveIcon.Click += new System.EventHandler(this.btn_Click);
             // 
             // btnChangeIcon
             // 

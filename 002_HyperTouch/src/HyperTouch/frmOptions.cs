@@ -63,6 +63,8 @@ namespace HyperTouch
 
         protected override void Dispose(bool disposing)
         {
+            if (disposing && _phoneState != null) _phoneState.Dispose();
+            if (disposing && _smsState != null) _smsState.Dispose();
             base.Dispose(disposing);
         }
 

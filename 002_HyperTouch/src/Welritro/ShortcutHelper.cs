@@ -22,8 +22,8 @@ namespace Welritro
         /// </summary>
         public static StringBuilder GetExeFilePath(StringBuilder szShortcutPath)
         {
-            const int MAX_PATH = int.MaxValue;
-            StringBuilder szTarget = new StringBuilder(260);
+            const int MAX_PATH = 260;
+            StringBuilder szTarget = new StringBuilder(MAX_PATH);
             bool result = SHGetShortcutTarget(szShortcutPath, szTarget, MAX_PATH);
             if (result == true)
                 return szTarget;
