@@ -248,8 +248,8 @@ namespace EDB
 			do 
 			{
 				// Each pass allocates a fresh 1024-byte zero-filled buffer and resets bufSize to
-				// match; the buffer is freed at the end of the same pass, so every path through
-				// the loop body must reach the LocalFree below.
+				// match; the buffer is freed at the end of the same pass, or before the break when
+				// the read fails.
 				buf		= Native.LocalAlloc(0x0040, 1024);
 				bufSize = 1024;
 				// Passing IntPtr.Zero for the property list asks for all properties of the current
@@ -257,7 +257,10 @@ namespace EDB
 				// result ends the loop.
 				result	= Native.CeReadRecordPropsEx(hDB, 1, ref cPropID, IntPtr.Zero, ref buf, ref bufSize, IntPtr.Zero);
 				if(result == 0)
+				{
+					Native.LocalFree(buf);
 					break;
+				}
 
 				// Each returned property value is read as a 16-byte block: propid in bytes 0-3, a
 				// length or pointer word in bytes 8-11, and a second value word in bytes 12-15.

@@ -17,7 +17,7 @@ namespace HyperTouch
 		/// <summary>
 		/// Not Defined.
 		/// </summary>
-		[DllImport("core.dll")]
+		[DllImport("coredll.dll")]
 		private static extern IntPtr CreateDIBSection(
 			IntPtr hdc,
 			[In]ref BITMAPINFO pbmi,

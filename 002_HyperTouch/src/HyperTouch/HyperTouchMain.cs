@@ -520,6 +520,7 @@ namespace HyperTouch
 			}
 			else
 			{
+				FileStream fs = null;
 				try
 				{
 					if (bmBackground != null)
@@ -527,7 +528,7 @@ namespace HyperTouch
 						bmBackground.Dispose();
 						bmBackground = null;
 					}
-					FileStream fs = new FileStream(Configuration.BackgroundImage, FileMode.Open, FileAccess.Read);
+					fs = new FileStream(Configuration.BackgroundImage, FileMode.Open, FileAccess.Read);
 					if (fs.Length > 500000)
 					{
 						MessageBox.Show("파일의 용량이 너무 큽니다");
@@ -548,6 +549,8 @@ namespace HyperTouch
 				}
 				catch (Exception exc)
 				{
+					if (fs != null)
+						fs.Close();
 					MessageBox.Show("배경화면 로드중 에러발생. 올바른 이미지형식인지 확인해주십시오:\n" + exc.Message);
 					return false;
 				}
@@ -1521,7 +1524,7 @@ namespace HyperTouch
 					fnt = new System.Drawing.Font(System.Drawing.FontFamily.GenericSansSerif, 6.0f, FontStyle.Regular);
 				}
 
-				SizeF sf = g.MeasureString(lines[i], fntClock);
+				SizeF sf = g.MeasureString(lines[i], fnt);
 				if (Configuration.UseBackgroundImage)
 				{
 					g.DrawString(lines[i], fnt, brsBlack, (bitmap.Width - sf.Width) / 2 + 1, (bitmap.Height - sf.Height * lines.Length) / 2 + i * (sf.Height + 4) + 1);
@@ -1551,9 +1554,11 @@ namespace HyperTouch
 			string datafile = WorkingDirectory + "\\images\\named_icons\\named_icons.ck";
 			if (File.Exists(datafile))
 			{
+				FileStream fs = null;
+				FileStream fsout = null;
 				try
 				{
-					FileStream fs = new FileStream(datafile, FileMode.Open);
+					fs = new FileStream(datafile, FileMode.Open);
 					do
 					{
 						byte[] size = new byte[4];
@@ -1568,7 +1573,7 @@ namespace HyperTouch
 						int ss = s[0] << 24 | s[1] << 16 | s[2] << 8 | s[3];
 						byte[] buf = new byte[ss];
 						fs.Read(buf, 0, buf.Length);
-						FileStream fsout = File.Open(WorkingDirectory + "\\images\\named_icons\\" + fnm, FileMode.Create);
+						fsout = File.Open(WorkingDirectory + "\\images\\named_icons\\" + fnm, FileMode.Create);
 						fsout.Write(buf, 0, buf.Length);
 						fsout.Flush();
 						fsout.Close();
@@ -1579,6 +1584,10 @@ namespace HyperTouch
 				}
 				catch (Exception e)
 				{
+					if (fsout != null)
+						fsout.Close();
+					if (fs != null)
+						fs.Close();
 					MessageBox.Show("데이터파일 복원중 에러가 발생했습니다\n" + e.Message);
 				}
 			}

@@ -116,10 +116,10 @@ namespace HyperTouch
                 MessageBox.Show("시작메뉴 폴더의 위치가 올바르지 않습니다");
                 return;
             }
-			DirectoryInfo[] dirs = current.GetDirectories();
             DirectoryInfo dlatest = null;
 			try
 			{
+				DirectoryInfo[] dirs = current.GetDirectories();
 				foreach (DirectoryInfo d in dirs)
 				{
 					dlatest = d;
@@ -142,10 +142,10 @@ namespace HyperTouch
 				return;
 			}
 
-			FileInfo[] f1 = current.GetFiles();
             FileInfo flatest = null;
             try
 			{
+				FileInfo[] f1 = current.GetFiles();
 				foreach (FileInfo f2 in f1)
 				{
 					if (f2.Extension.ToLower() != ".lnk" && f2.Extension.ToLower() != ".exe") continue;

@@ -36,8 +36,11 @@ namespace HyperTouch
             if (reg == null) return IntPtr.Zero;
 
             object enabled = reg.GetValue("Enabled");
-            if (enabled == null) return IntPtr.Zero;
-            if ((int)enabled == 0) return IntPtr.Zero;
+            if (enabled == null || (int)enabled == 0)
+            {
+                reg.Close();
+                return IntPtr.Zero;
+            }
             enabled = reg.GetValue("NativeHandle");
             reg.Close();
             if (enabled == null) return IntPtr.Zero;

@@ -909,6 +909,7 @@ namespace HyperTouch
                 case ButtonTags.BrowseBackgroundImage:
                     FileDialog f = new FileDialog(p.WorkingDirectory + "\\images");
                     f.ShowDialog();
+                    f.Dispose();
                     if (f.getFileName() == null)
                         break;
 
@@ -1198,6 +1199,7 @@ namespace HyperTouch
                     {
                         FileDialog f = new FileDialog(p.WorkingDirectory + "\\images");
                         f.ShowDialog();
+                        f.Dispose();
                         if (f.getFileName() == null)
                         {
                             LightWeightSwitch sw = (LightWeightSwitch)obj;
@@ -1209,11 +1211,12 @@ namespace HyperTouch
                     }
                     if (value == 1)
                     {
-                        // The flag is set before loadWallpaper. If loading fails, the switch is
-                        // turned back off, and no reload is requested.
+                        // The flag is set before loadWallpaper. If loading fails, the flag and the
+                        // switch are turned back off, and no reload is requested.
                         Configuration.UseBackgroundImage = true;
                         if (!(p.loadWallpaper()))
                         {
+                            Configuration.UseBackgroundImage = false;
                             LightWeightSwitch sw = (LightWeightSwitch)obj;
                             sw.Checked = 0;
                         }
