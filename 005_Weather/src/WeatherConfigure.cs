@@ -83,10 +83,11 @@ namespace Weather
             {
                 // Reached even when CreateConfiguration just failed; a missing file then throws
                 // here and the load error message is shown as well.
-                System.Xml.XmlReader reader = System.Xml.XmlReader.Create(Path + "\\WeatherConfig.xml");
-
-                configuration.Load(reader);
-                reader.Close();
+                using (System.Xml.XmlReader reader = System.Xml.XmlReader.Create(Path + "\\WeatherConfig.xml"))
+                {
+                    configuration.Load(reader);
+                    reader.Close();
+                }
 
                 System.Xml.XmlElement root = configuration.DocumentElement;
                 // Only direct children of the root are scanned; unknown elements are ignored, and
@@ -152,11 +153,12 @@ namespace Weather
 
                 // Overwrites any existing file; the weather folder must already exist or this
                 // throws.
-                XmlWriter wxriter = XmlWriter.Create(Path + "\\WeatherConfig.xml");
+                using (XmlWriter wxriter = XmlWriter.Create(Path + "\\WeatherConfig.xml"))
+                {
+                    configuration.WriteContentTo(wxriter);
 
-                configuration.WriteContentTo(wxriter);
-
-                wxriter.Close();
+                    wxriter.Close();
+                }
 
             }
             catch (Exception)

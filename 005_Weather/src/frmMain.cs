@@ -496,8 +496,8 @@ namespace Weather
             g.DrawString(WD.TempC + "℃", fntMax, brsMain, lblTemp.Left, lblTemp.Top);
             SizeF area = g.MeasureString(WD.Condition, fntMain);
             // If the condition text in fntMain would be too wide, the smaller fntCondition is used
-            // instead. This reads WD.Picture.Width without a null check, unlike the draw above.
-            if (area.Width >= WD.Picture.Width - lblCondition.Left)
+            // instead: the text has the width from the label to the form's right edge.
+            if (area.Width >= ClientSize.Width - lblCondition.Left)
             {
                 g.DrawString(WD.Condition, fntCondition, brsMain, lblCondition.Left, lblCondition.Top);
             }
@@ -800,8 +800,14 @@ namespace Weather
             else
             {
                 st = getWebStream(ImageURL);
-                rtnBitmap = new Bitmap(st);
-                st.Close();
+                try
+                {
+                    rtnBitmap = new Bitmap(st);
+                }
+                finally
+                {
+                    st.Close();
+                }
 
                 // The file is written in PNG format while its name ends in .jpg. This is harmless
                 // here, because Bitmap reads the file content, not the extension.
@@ -880,8 +886,14 @@ namespace Weather
            
             // The cached stream or the response stream must be fully read before saving, because
             // saveWeatherData overwrites the same weather.xml that loadWeatherData opened.
-            xd.Load(speedtest_stream);
-            speedtest_stream.Close();
+            try
+            {
+                xd.Load(speedtest_stream);
+            }
+            finally
+            {
+                speedtest_stream.Close();
+            }
             // The document is saved once before parsing. Saving again after parsing is what writes
             // the replaced city name into the cache.
             saveWeatherData(xd);

@@ -231,6 +231,19 @@ public class WeatherTests : IDisposable
         Assert.Equal("부산", picked);
     }
 
+    [Fact]
+    public void W5_AMalformedCacheIsDownloadedAgain()
+    {
+        WriteConfig(true);
+        Directory.CreateDirectory(Path.GetDirectoryName(Cache));
+        File.WriteAllText(Cache, "<xml_api_reply");
+
+        var messages = Run(CloseWhenDrawn);
+
+        Assert.Empty(messages);
+        Assert.Contains("<postal_code data=\"Seoul\" />", File.ReadAllText(Cache));
+    }
+
     // Picks a city in the box and taps the update image, once the first weather is drawn.
     static void PickAndUpdate(Form form, string city)
     {
