@@ -264,6 +264,7 @@ public class ItemTests : IDisposable
             if (made) Directory.Delete(favorites);
         }
     }
+
     [Fact]
     public void H6_APickerMadeWithoutTheMainScreenIsDisposedCleanly()
     {
