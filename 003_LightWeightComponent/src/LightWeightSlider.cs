@@ -23,7 +23,7 @@ namespace LightWeightComponent
                 // Maps the value onto the track length minus the knob size, e.g. 127 in 0..255 on
                 // a 150 px slider gives 127 * 112 / 255 = 55 px; MaxValue equal to MinValue
                 // divides by zero.
-                _sliderPosition = (int)((float)(mValue - MinValue) * (float)(_sliderWidth - _sliderRadius) / (float)((MaxValue - MinValue)));
+                _sliderPosition = (int)((float)(mValue - MinValue) * (_sliderWidth - _sliderRadius) / (MaxValue - MinValue));
                 _displayValue = mValue;
 
                 this.RefreshNotify(this);
@@ -140,11 +140,11 @@ namespace LightWeightComponent
                 _sliderPosition = _sliderWidth - _sliderRadius;
             }
 
-            float PosInPercent = (float)_sliderPosition / (float)(_sliderWidth - _sliderRadius);
+            float PosInPercent = (float)_sliderPosition / (_sliderWidth - _sliderRadius);
 
             // The shown value is rounded from the knob position, e.g. 56 px of 112 gives round(255
             // * 0.5) + MinValue = 128.
-            _displayValue = (int)Math.Round(((float)(MaxValue - MinValue)) * PosInPercent) + MinValue;
+            _displayValue = (int)Math.Round((MaxValue - MinValue) * PosInPercent) + MinValue;
             this.RefreshNotify(this);
         }
 
@@ -161,7 +161,7 @@ namespace LightWeightComponent
                 return;
             }
 
-            _destinationPosition = (int)((float)(_displayValue - MinValue) * (float)(_sliderWidth - _sliderRadius) / (float)((MaxValue - MinValue)));
+            _destinationPosition = (int)((float)(_displayValue - MinValue) * (_sliderWidth - _sliderRadius) / (MaxValue - MinValue));
 
             if (_sliderPosition > _destinationPosition)
             {

@@ -353,11 +353,11 @@ namespace LightWeightComponent
                 // docked control so the text does not run under it.
                 if (_dockControl == null)
                 {
-                    TextRight = (int)this.Width - 20;
+                    TextRight = this.Width - 20;
                 }
                 else
                 {
-                    TextRight = (int)_dockControl.Left - 20;
+                    TextRight = _dockControl.Left - 20;
                 }
 
                 // Estimated line count from total width, e.g. a 500 px string in a 460 px area
@@ -471,11 +471,11 @@ namespace LightWeightComponent
 
                 if (_dockControl == null)
                 {
-                    TextRight = (int)this.Width - 20;
+                    TextRight = this.Width - 20;
                 }
                 else
                 {
-                    TextRight = (int)_dockControl.Left - 20;
+                    TextRight = _dockControl.Left - 20;
                 }
 
                 // For example, a 300 px description in a 160 px area gives 300/160 + 1 = 2 lines,

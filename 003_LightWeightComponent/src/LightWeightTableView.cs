@@ -112,7 +112,7 @@ namespace LightWeightComponent
         {
             for (int i = 0; i < mChilds.Count; i++)
             {
-                LightWeightControl c = mChilds[i] as LightWeightControl;
+                LightWeightControl c = mChilds[i];
                 if (c == obj)
                 {
                     // The index is the cell's position among all children, not among cells only.
