@@ -81,7 +81,7 @@ namespace LightWeightComponent
             // The header is drawn only while part of it is still on screen.
             if (Top > -TableHeaderHeight)
             {
-                e.Graphics.FillRectangle(HeaderBackBrush, new Rectangle(this.Left, this.Top, this.Width, 80));
+                e.Graphics.FillRectangle(HeaderBackBrush, new Rectangle(this.Left, this.Top, this.Width, TableHeaderHeight));
                 e.Graphics.DrawString(Text, HeadFont, HeaderBrush, this.Left + 5, this.Top + 5);
             }
 
