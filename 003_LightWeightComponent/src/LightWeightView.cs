@@ -153,11 +153,11 @@ namespace LightWeightComponent
                 }
 
                 // This variable need, because of reaction about Touch Up Event.
-                int posY = e.Y + Top - PrevY;
+                int deltaY = e.Y + Top - PrevY;
                 PrevY = e.Y + Top;
-                Top += posY;
+                Top += deltaY;
                 MoveCount++;
-                MoveLength += Math.Abs(posY);
+                MoveLength += Math.Abs(deltaY);
                 RefreshNotify(null);
             }
         }
@@ -200,12 +200,12 @@ namespace LightWeightComponent
                 CurrentState = State.VerticalScroll;
                 sm.setPosition(Top);
                 sm.setFriction(ScrollFriction);
-                long curTick = Environment.TickCount - MouseDownTick;
+                long touchTime = Environment.TickCount - MouseDownTick;
 
                 // Speed is the dragged distance per 20 ms of the whole touch; e.g. 200 px in 100
                 // ms gives 200/2 = 100. Touches longer than 500 ms get no fling.
-                int speed = (int)(MoveLength / (curTick * 0.02));
-                if (curTick > 500)
+                int speed = (int)(MoveLength / (touchTime * 0.02));
+                if (touchTime > 500)
                     speed = 0;
 
                 sm.setSpeed(speed);
