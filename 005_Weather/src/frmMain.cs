@@ -862,11 +862,11 @@ namespace Weather
             #region main
             xd = new XmlDocument();
             xd.XmlResolver = null;
-            Stream speedtest_stream = null;
+            Stream weatherStream = null;
 
             if (!ForcedUpdate)
             {
-                speedtest_stream = loadWeatherData();
+                weatherStream = loadWeatherData();
             }
 
             cityIndex = cbCities.SelectedIndex;
@@ -874,13 +874,13 @@ namespace Weather
             // With ForcedUpdate false the cached file is read first, and the network is used only
             // when no cache exists. Setting ForcedUpdate to true after a download makes the "city"
             // case below overwrite the city name with the combo box text.
-            if (speedtest_stream == null || ForcedUpdate)
+            if (weatherStream == null || ForcedUpdate)
             {
 
                 // The URL is built from ctE at the index selected in cbCities, so ctE must stay in
                 // the same order and length as ct; an index past the end of ctE throws here and
                 // lands in the retry path of getWeatherData.
-                speedtest_stream = getWebStream(WeatherAPI+ ctE[cityIndex]+ ".xml");
+                weatherStream = getWebStream(WeatherAPI+ ctE[cityIndex]+ ".xml");
                 ForcedUpdate = true;
             }
            
@@ -888,11 +888,11 @@ namespace Weather
             // saveWeatherData overwrites the same weather.xml that loadWeatherData opened.
             try
             {
-                xd.Load(speedtest_stream);
+                xd.Load(weatherStream);
             }
             finally
             {
-                speedtest_stream.Close();
+                weatherStream.Close();
             }
             // The document is saved once before parsing. Saving again after parsing is what writes
             // the replaced city name into the cache.
