@@ -153,11 +153,11 @@ namespace Weather
 
                 // Overwrites any existing file; the weather folder must already exist or this
                 // throws.
-                using (XmlWriter wxriter = XmlWriter.Create(Path + "\\WeatherConfig.xml"))
+                using (XmlWriter writer = XmlWriter.Create(Path + "\\WeatherConfig.xml"))
                 {
-                    configuration.WriteContentTo(wxriter);
+                    configuration.WriteContentTo(writer);
 
-                    wxriter.Close();
+                    writer.Close();
                 }
 
             }
