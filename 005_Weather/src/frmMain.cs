@@ -560,12 +560,12 @@ namespace Weather
              * 그래프 그릴 준비
              */
             TempCenterY = lblGraph.Top + lblGraph.Height / 2;
-            int tempPerPixel = 0;
+            int pixelsPerDegree = 0;
             // If the range is equal, both values are 0, because they start at 0. The division
             // below would then be by zero, so the scale is set to 0.
             if (MaxTemp == MinTemp)
             {
-                tempPerPixel = 0;
+                pixelsPerDegree = 0;
             }
             else
             {
@@ -575,7 +575,7 @@ namespace Weather
                 // gives 0 once that product exceeds the height, which flattens every line onto the
                 // zero line.
                 int iMaxValue = Math.Max(Math.Abs(MaxTemp), Math.Abs(MinTemp));
-                tempPerPixel = lblGraph.Height / (iMaxValue * 3);
+                pixelsPerDegree = lblGraph.Height / (iMaxValue * 3);
             }
 
             /*
@@ -631,15 +631,15 @@ namespace Weather
 
                     g.DrawLine(penBlue,
                         (lblGraph.Left + (lblGraph.Width * (i - 1) / 4) + pointAdj),
-                        (TempCenterY - PrevLow * tempPerPixel),
+                        (TempCenterY - PrevLow * pixelsPerDegree),
                         (lblGraph.Left + (lblGraph.Width * i / 4) + pointAdj),
-                        (TempCenterY - (int.Parse(WW[i].Low) * tempPerPixel)));
+                        (TempCenterY - (int.Parse(WW[i].Low) * pixelsPerDegree)));
 
                     g.DrawLine(penRed,
                         lblGraph.Left + (lblGraph.Width * (i - 1) / 4) + pointAdj,
-                        (TempCenterY - PrevHigh * tempPerPixel),
+                        (TempCenterY - PrevHigh * pixelsPerDegree),
                         (lblGraph.Left + (lblGraph.Width * i / 4) + pointAdj),
-                        (TempCenterY - (int.Parse(WW[i].High) * tempPerPixel)));
+                        (TempCenterY - (int.Parse(WW[i].High) * pixelsPerDegree)));
 
                     PrevLow = int.Parse(WW[i].Low);
                     PrevHigh = int.Parse(WW[i].High);
