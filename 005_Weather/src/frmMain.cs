@@ -105,8 +105,7 @@ namespace Weather
 
         protected override void OnLoad(EventArgs e)
         {
-            Control.ControlCollection ctrls = Controls;
-            foreach (Control ctrl in ctrls)
+            foreach (Control ctrl in Controls)
             {
                 // Layout labels tagged "HIDE" only supply positions and sizes for custom drawing,
                 // so they are hidden to keep their text off the screen.
@@ -545,8 +544,7 @@ namespace Weather
             DateTime dt = new DateTime(nYear,nMonth,nDay,nHour,nMin,nSec);
             // For example, 2010-03-01 20:30:00 UTC plus 9 hours becomes 2010-03-02 05:30:00.
             // AddHours carries the change into the day and month.
-            DateTime dt2 = dt.AddHours(TIME_DIFFER);
-            return dt2.ToString();
+            return dt.AddHours(TIME_DIFFER).ToString();
         }
 
 
@@ -679,8 +677,7 @@ namespace Weather
             // blocks the UI thread.
             webRequest.Timeout = 5000;
             HttpWebResponse webResponse = (HttpWebResponse)webRequest.GetResponse();
-            Stream st = webResponse.GetResponseStream();
-            return st;
+            return webResponse.GetResponseStream();
         }
 
 
@@ -718,8 +715,7 @@ namespace Weather
             FileInfo fi = new FileInfo(AppPath + "\\weather\\data\\weather.xml");
             if (fi.Exists)
             {
-                Stream fs = fi.Open(FileMode.Open);
-                return fs;
+                return fi.Open(FileMode.Open);
             }
             return null;
         }
