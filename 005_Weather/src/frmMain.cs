@@ -105,8 +105,7 @@ namespace Weather
 
         protected override void OnLoad(EventArgs e)
         {
-            Control.ControlCollection ctrls = Controls;
-            foreach (Control ctrl in ctrls)
+            foreach (Control ctrl in Controls)
             {
                 // Layout labels tagged "HIDE" only supply positions and sizes for custom drawing,
                 // so they are hidden to keep their text off the screen.
@@ -545,8 +544,7 @@ namespace Weather
             DateTime dt = new DateTime(nYear,nMonth,nDay,nHour,nMin,nSec);
             // For example, 2010-03-01 20:30:00 UTC plus 9 hours becomes 2010-03-02 05:30:00.
             // AddHours carries the change into the day and month.
-            DateTime dt2 = dt.AddHours(TIME_DIFFER);
-            return dt2.ToString();
+            return dt.AddHours(TIME_DIFFER).ToString();
         }
 
 
@@ -560,12 +558,12 @@ namespace Weather
              * 그래프 그릴 준비
              */
             TempCenterY = lblGraph.Top + lblGraph.Height / 2;
-            int tempPerPixel = 0;
+            int pixelsPerDegree = 0;
             // If the range is equal, both values are 0, because they start at 0. The division
             // below would then be by zero, so the scale is set to 0.
             if (MaxTemp == MinTemp)
             {
-                tempPerPixel = 0;
+                pixelsPerDegree = 0;
             }
             else
             {
@@ -575,7 +573,7 @@ namespace Weather
                 // gives 0 once that product exceeds the height, which flattens every line onto the
                 // zero line.
                 int iMaxValue = Math.Max(Math.Abs(MaxTemp), Math.Abs(MinTemp));
-                tempPerPixel = lblGraph.Height / (iMaxValue * 3);
+                pixelsPerDegree = lblGraph.Height / (iMaxValue * 3);
             }
 
             /*
@@ -631,15 +629,15 @@ namespace Weather
 
                     g.DrawLine(penBlue,
                         (lblGraph.Left + (lblGraph.Width * (i - 1) / 4) + pointAdj),
-                        (TempCenterY - PrevLow * tempPerPixel),
+                        (TempCenterY - PrevLow * pixelsPerDegree),
                         (lblGraph.Left + (lblGraph.Width * i / 4) + pointAdj),
-                        (TempCenterY - (int.Parse(WW[i].Low) * tempPerPixel)));
+                        (TempCenterY - (int.Parse(WW[i].Low) * pixelsPerDegree)));
 
                     g.DrawLine(penRed,
                         lblGraph.Left + (lblGraph.Width * (i - 1) / 4) + pointAdj,
-                        (TempCenterY - PrevHigh * tempPerPixel),
+                        (TempCenterY - PrevHigh * pixelsPerDegree),
                         (lblGraph.Left + (lblGraph.Width * i / 4) + pointAdj),
-                        (TempCenterY - (int.Parse(WW[i].High) * tempPerPixel)));
+                        (TempCenterY - (int.Parse(WW[i].High) * pixelsPerDegree)));
 
                     PrevLow = int.Parse(WW[i].Low);
                     PrevHigh = int.Parse(WW[i].High);
@@ -679,8 +677,7 @@ namespace Weather
             // blocks the UI thread.
             webRequest.Timeout = 5000;
             HttpWebResponse webResponse = (HttpWebResponse)webRequest.GetResponse();
-            Stream st = webResponse.GetResponseStream();
-            return st;
+            return webResponse.GetResponseStream();
         }
 
 
@@ -718,8 +715,7 @@ namespace Weather
             FileInfo fi = new FileInfo(AppPath + "\\weather\\data\\weather.xml");
             if (fi.Exists)
             {
-                Stream fs = fi.Open(FileMode.Open);
-                return fs;
+                return fi.Open(FileMode.Open);
             }
             return null;
         }
@@ -862,11 +858,11 @@ namespace Weather
             #region main
             xd = new XmlDocument();
             xd.XmlResolver = null;
-            Stream speedtest_stream = null;
+            Stream weatherStream = null;
 
             if (!ForcedUpdate)
             {
-                speedtest_stream = loadWeatherData();
+                weatherStream = loadWeatherData();
             }
 
             cityIndex = cbCities.SelectedIndex;
@@ -874,13 +870,13 @@ namespace Weather
             // With ForcedUpdate false the cached file is read first, and the network is used only
             // when no cache exists. Setting ForcedUpdate to true after a download makes the "city"
             // case below overwrite the city name with the combo box text.
-            if (speedtest_stream == null || ForcedUpdate)
+            if (weatherStream == null || ForcedUpdate)
             {
 
                 // The URL is built from ctE at the index selected in cbCities, so ctE must stay in
                 // the same order and length as ct; an index past the end of ctE throws here and
                 // lands in the retry path of getWeatherData.
-                speedtest_stream = getWebStream(WeatherAPI+ ctE[cityIndex]+ ".xml");
+                weatherStream = getWebStream(WeatherAPI+ ctE[cityIndex]+ ".xml");
                 ForcedUpdate = true;
             }
            
@@ -888,11 +884,11 @@ namespace Weather
             // saveWeatherData overwrites the same weather.xml that loadWeatherData opened.
             try
             {
-                xd.Load(speedtest_stream);
+                xd.Load(weatherStream);
             }
             finally
             {
-                speedtest_stream.Close();
+                weatherStream.Close();
             }
             // The document is saved once before parsing. Saving again after parsing is what writes
             // the replaced city name into the cache.
