@@ -13,17 +13,17 @@ namespace RingMyBell
         {
             // The extension must include the leading dot, as in ".mp3". Its default value names
             // the file type key that holds the shell settings.
-            RegistryKey MP3FileTypeKey;
+            RegistryKey extensionKey;
 
             //open the registry key for the extension given eg. mp3, wav, midi, etc
-            MP3FileTypeKey = Registry.ClassesRoot.OpenSubKey(extension);
+            extensionKey = Registry.ClassesRoot.OpenSubKey(extension);
 
-            if (MP3FileTypeKey == null)
+            if (extensionKey == null)
                 throw (new Exception(extension + " 과 연관된 파일형식이 없습니다"));
 
             //An application must always be associated with the file  
-            string fileType = (string)MP3FileTypeKey.GetValue("");
-            MP3FileTypeKey.Close();
+            string fileType = (string)extensionKey.GetValue("");
+            extensionKey.Close();
             
             // A missing key and a key with no default value raise the same exception, so callers
             // never get null.
