@@ -283,7 +283,7 @@ namespace RingMyBell
 				// WM 버전확인
 				if(checkWMVersion())
 				{
-					if(isConfigFile())
+					if(isConfigFileMissing())
 					{
 						CreateConfiguration();
 					}
@@ -460,7 +460,7 @@ namespace RingMyBell
 			}
 		}
 
-		private bool isConfigFile()
+		private bool isConfigFileMissing()
 		{
 			
 			FileInfo fi = null;
