@@ -38,7 +38,7 @@ namespace HyperTouch
 
         public class ItemArray
         {
-            List<item> items2 = new List<item>();
+            List<item> pool = new List<item>();
 			Stack<int> stackedPage = new Stack<int>();
 
 			public int max = -1;
@@ -70,15 +70,15 @@ namespace HyperTouch
 
 			public int findIndex(int index)
 			{
-				return items2.FindIndex(delegate(item i) { return (i != null ? (i.parent == currentParent && i.index == index) : false); });
+				return pool.FindIndex(delegate(item i) { return (i != null ? (i.parent == currentParent && i.index == index) : false); });
 			}
 			public int findIndexOfChildOfParent(int index, item parent)
 			{
-				return items2.FindIndex(delegate(item i) { return (i != null ? (i.parent == parent && i.index == index) : false); });
+				return pool.FindIndex(delegate(item i) { return (i != null ? (i.parent == parent && i.index == index) : false); });
 			}
 			public int findIndex(item itm)
 			{
-				return items2.IndexOf(itm);
+				return pool.IndexOf(itm);
 			}
 			public item get(int index)
 			{
@@ -86,7 +86,7 @@ namespace HyperTouch
 				if (i == -1)
 					return null;
 				else
-					return items2[i];
+					return pool[i];
 			}
 			public item getDirect(int index)
 			{
@@ -98,17 +98,17 @@ namespace HyperTouch
 				if (i == -1)
 					return null;
 				else
-					return items2[i];
+					return pool[i];
 			}
 			public item getFromPool(int index)
 			{
-				return items2[index];
+				return pool[index];
 			}
 
 			public int countChildOf(item i)
 			{
 				int n = 0;
-				foreach (item ii in items2)
+				foreach (item ii in pool)
 				{
 					if (ii != null && ii.parent == i)
 						n++;
@@ -118,7 +118,7 @@ namespace HyperTouch
 
 			public int count
 			{
-				get { return items2.Count; }
+				get { return pool.Count; }
 			}
 			public int currentLevelCount
 			{
@@ -139,18 +139,18 @@ namespace HyperTouch
 				itm.parent = parent;
 				if (i == -1)
 				{
-                    items2.Add(itm);
+                    pool.Add(itm);
 				}
 				else
 				{
-					items2[i] = itm;
+					pool[i] = itm;
 				}
 			}
 			public void setDirect(int index, item itm)
 			{
 				itm.index = index;
 				itm.parent = currentParent;
-				items2[index] = itm;
+				pool[index] = itm;
 			}
 			public void create(int index)
 			{
@@ -159,20 +159,20 @@ namespace HyperTouch
 				itm.index = index;
 				if (i == -1)
 				{
-					items2.Add(itm);
+					pool.Add(itm);
 				}
 				else
 				{
-					items2[i] = itm;
+					pool[i] = itm;
 				}
 			}
 			public void clear()
 			{
-                items2.Clear();
+                pool.Clear();
 			}
 			public void disposeItemDirect(int index, bool forced)
 			{
-				disposeItem(items2[index], forced);
+				disposeItem(pool[index], forced);
 			}
 			public void disposeItem(item itm, bool forced)
 			{
@@ -234,14 +234,14 @@ namespace HyperTouch
 			public int removeDirect(int index, bool dispose, bool forced)
 			{
 				int n = 0;
-				item itm = items2[index];
+				item itm = pool[index];
 				disposeItem(itm, forced);
-				items2[index] = null;
+				pool[index] = null;
 				n++;
-				for (int i = 0; i < items2.Count; i++)
+				for (int i = 0; i < pool.Count; i++)
 				{
 					int o = 0;
-					if (items2[i] != null && items2[i].parent == itm)
+					if (pool[i] != null && pool[i].parent == itm)
 						o = removeDirect(i, dispose, forced);
 					n += o;
 				}
@@ -271,10 +271,10 @@ namespace HyperTouch
 			public void sync()
 			{
 				max = -1;
-                List<item> anotherList = new List<item>(items2.FindAll(delegate(item i) { return i != null; }));
-                items2.Clear();
-                items2 = anotherList;
-				items = items2.FindAll(delegate(item i)
+                List<item> anotherList = new List<item>(pool.FindAll(delegate(item i) { return i != null; }));
+                pool.Clear();
+                pool = anotherList;
+				items = pool.FindAll(delegate(item i)
 																{
 																	if (i.parent == currentParent)
 																	{
