@@ -831,9 +831,8 @@ namespace HyperTouch
 
 			if (currentRow >= itemDimensionY) currentRow = itemDimensionY - 1;
 			if (currentRow < 0) currentRow = 0;
-			int iii = currentPage;
 			int jjj = (currentRow * itemDimensionX + currentCol);
-			ClickedItemIndex = getProgramIndexFromPgIx(iii, jjj);
+			ClickedItemIndex = getProgramIndexFromPgIx(currentPage, jjj);
 			ClickedItemParent = items.currentParent;
 			ClickedItem = items.get(ClickedItemIndex);
 
@@ -1240,8 +1239,7 @@ namespace HyperTouch
 		/// </summary>
 		private int getMissedCallCount()
 		{
-			int val = Microsoft.WindowsMobile.Status.SystemState.PhoneMissedCalls;
-			return val;
+			return Microsoft.WindowsMobile.Status.SystemState.PhoneMissedCalls;
 		}
 		/// <summary>
 		/// get count of unread sms
@@ -2115,8 +2113,7 @@ namespace HyperTouch
 			setupAllItemXY();
 			if (currentPage > getLastPage())
 			{
-				int pg = getLastPage();
-				gotoPage(pg);
+				gotoPage(getLastPage());
 			}
 			if (hWndNative != IntPtr.Zero)
 			{
