@@ -831,8 +831,8 @@ namespace HyperTouch
 
 			if (currentRow >= itemDimensionY) currentRow = itemDimensionY - 1;
 			if (currentRow < 0) currentRow = 0;
-			int jjj = (currentRow * itemDimensionX + currentCol);
-			ClickedItemIndex = getProgramIndexFromPgIx(currentPage, jjj);
+			int ix = (currentRow * itemDimensionX + currentCol);
+			ClickedItemIndex = getProgramIndexFromPgIx(currentPage, ix);
 			ClickedItemParent = items.currentParent;
 			ClickedItem = items.get(ClickedItemIndex);
 
@@ -841,8 +841,8 @@ namespace HyperTouch
 				if (e.Y < RenderingTop)
 				{
 					currentRow = (origY - 13) / iconIntervalY;
-					jjj = (currentRow * itemDimensionX + currentCol);
-					ClickedItemIndex = getProgramIndexFromPgIx(0, jjj);
+					ix = (currentRow * itemDimensionX + currentCol);
+					ClickedItemIndex = getProgramIndexFromPgIx(0, ix);
 					if (items.currentParent == null)
 						ClickedItemIndex -= PPC;
 					ClickedItemParent = null;
@@ -851,8 +851,8 @@ namespace HyperTouch
 				if (e.Y >= RenderingTop + RenderingHeight - 13)
 				{
 					currentRow = (origY - 13 - RenderingHeight) / iconIntervalY;
-					jjj = (currentRow * itemDimensionX + currentCol);
-					ClickedItemIndex = getProgramIndexFromPgIx(0, jjj);
+					ix = (currentRow * itemDimensionX + currentCol);
+					ClickedItemIndex = getProgramIndexFromPgIx(0, ix);
 					if (items.currentParent == null)
 						ClickedItemIndex -= PPC;
 					ClickedItemParent = null;
@@ -939,10 +939,10 @@ namespace HyperTouch
 				int lp = getLastPage();
 				int iconWidth = 25;
 				if ((lp * iconWidth) > PageIconWidth) iconWidth = (int)((PageIconWidth / lp));
-				int iii = ((e.X - 240 + (lp * iconWidth) / 2) / iconWidth);
-				if ((iii >= 0) && (iii <= lp))
+				int page = ((e.X - 240 + (lp * iconWidth) / 2) / iconWidth);
+				if ((page >= 0) && (page <= lp))
 				{
-					gotoPage(iii);
+					gotoPage(page);
 				}
 				return;
 			}

@@ -14,13 +14,13 @@ namespace HyperTouch
     {
 		public void loadItemsRecursive(XmlNode app, ref bool Error)
 		{
-			int iii = 0;
+			int programIndex = 0;
 			do
 			{
 				try
 				{
-					int pg = getPgFromProgramIndex(iii);
-					int ix = getIxFromProgramIndex(iii);
+					int pg = getPgFromProgramIndex(programIndex);
+					int ix = getIxFromProgramIndex(programIndex);
 					XmlNode typeNode = app.Attributes.GetNamedItem("Type");
 					XmlNode imageNode = app.Attributes.GetNamedItem("Image");
 					XmlNode rgbNode = app.Attributes.GetNamedItem("RGB");
@@ -39,7 +39,7 @@ namespace HyperTouch
 						app.Attributes.GetNamedItem("Removable").Value.Trim() == "1",
 						items.currentParent
 					);
-					iii++;
+					programIndex++;
 					if (app.ChildNodes.Count > 0)
 					{
                         if (itm.type != ItemType.folder)
