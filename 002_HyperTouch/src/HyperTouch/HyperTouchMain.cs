@@ -938,7 +938,7 @@ namespace HyperTouch
 				}
 				int lp = getLastPage();
 				int iconWidth = 25;
-				if ((lp * iconWidth) > PageIconWidth) iconWidth = (int)((PageIconWidth / lp));
+				if ((lp * iconWidth) > PageIconWidth) iconWidth = PageIconWidth / lp;
 				int page = ((e.X - 240 + (lp * iconWidth) / 2) / iconWidth);
 				if ((page >= 0) && (page <= lp))
 				{
@@ -1888,7 +1888,7 @@ namespace HyperTouch
 				}
 				int lp = getLastPage();
 				int iconWidth = 25;
-				if ((lp * iconWidth) > PageIconWidth) iconWidth = (int)((PageIconWidth / lp));
+				if ((lp * iconWidth) > PageIconWidth) iconWidth = PageIconWidth / lp;
 				for (int i = 0; i <= lp; i++)
 				{
 					Rectangle r = new Rectangle(((480 - (lp * iconWidth)) / 2) + (i * iconWidth) - 5, (InformationAreaHeight - 10) / 2, 10, 10);
