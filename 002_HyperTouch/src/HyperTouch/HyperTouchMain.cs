@@ -1877,14 +1877,14 @@ namespace HyperTouch
 			if ((animating == AnimationType.none) || (animating == AnimationType.scroll))
 			{
 				lock (bmLeftText) SpeedBlit.Helpers.Blit(pixDst, bmLeftText, 15, RenderingTop + (InformationAreaHeight - bmLeftText.Height) / 2);
-				lock (bmRightText) SpeedBlit.Helpers.Blit(pixDst, bmRightText, 480 - 105 - 15, RenderingTop + (InformationAreaHeight - bmRightText.Height) / 2);
+				lock (bmRightText) SpeedBlit.Helpers.Blit(pixDst, bmRightText, rightContentWidth - 105 - 15, RenderingTop + (InformationAreaHeight - bmRightText.Height) / 2);
 				int currentLocation = 0;
 				if (items.currentParent != null)
 				{
 					currentLocation += 15;
 					SizeF sf = v.MeasureString(items.currentParent.shortenName + " 닫기▼", fntClock);
-					v.DrawString(items.currentParent.shortenName + " 닫기▼", fntClock, brsBlack, (480 - sf.Width) / 2, RenderingTop + 20);
-					v.DrawString(items.currentParent.shortenName + " 닫기▼", fntClock, brsWhite, (480 - sf.Width) / 2 - 1, RenderingTop + 19);
+					v.DrawString(items.currentParent.shortenName + " 닫기▼", fntClock, brsBlack, (rightContentWidth - sf.Width) / 2, RenderingTop + 20);
+					v.DrawString(items.currentParent.shortenName + " 닫기▼", fntClock, brsWhite, (rightContentWidth - sf.Width) / 2 - 1, RenderingTop + 19);
 				}
 				int lp = getLastPage();
 				int iconWidth = 25;
