@@ -1306,7 +1306,6 @@ namespace HyperTouch
 				if (regKey.GetValue("OIDs") != null)
 				{
 					oids = (byte[])regKey.GetValue("OIDs");
-					int size = oids.Length;
 				}
 				regKey.Close();
 			}
@@ -1891,7 +1890,6 @@ namespace HyperTouch
 				if ((lp * iconWidth) > PageIconWidth) iconWidth = PageIconWidth / lp;
 				for (int i = 0; i <= lp; i++)
 				{
-					Rectangle r = new Rectangle(((480 - (lp * iconWidth)) / 2) + (i * iconWidth) - 5, (InformationAreaHeight - 10) / 2, 10, 10);
 					if (i == currentPage)
 					{
 						SpeedBlit.Helpers.Blit(pixDst, bmWhiteCircle, ((rightContentWidth - (lp * iconWidth)) / 2) + (i * iconWidth) - (bmWhiteCircle.Width / 2), RenderingTop + ((InformationAreaHeight - bmWhiteCircle.Height) / 2) + currentLocation);

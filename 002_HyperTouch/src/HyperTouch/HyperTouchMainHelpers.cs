@@ -303,7 +303,6 @@ namespace HyperTouch
 		public void startRunItem()
 		{
 			animating = AnimationType.run;
-			item itm = ClickedItem;
 			runDelay = Environment.TickCount;
 			TmrAnimation.Enabled = true;
 		}

@@ -193,8 +193,6 @@ namespace HyperTouch
 
 		public void makeItems()
 		{
-			string dir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-			XmlDocument xdoc = new XmlDocument();
 			setupItem("3", "Options", "hypertouch", "1", "", "0", "1");
             exploreDirectory(new DirectoryInfo(WorkingDirectory));
             exploreDirectory(new DirectoryInfo(StartMenuDirectory));
