@@ -1441,7 +1441,7 @@ namespace HyperTouch
 			_InformationUpdated = true;
 		}
 		enum Side { Left = 0, Right = 1 }
-		void DrawItem(string text, Side side, Configuration.TopItems items)
+		void DrawItem(string text, Side side, Configuration.TopItems topItem)
 		{
 			Bitmap bitmap = (side == Side.Left) ? bmLeftText : bmRightText;
 			Graphics g = Graphics.FromImage(bitmap);
@@ -1451,7 +1451,7 @@ namespace HyperTouch
 				g.Clear(System.Drawing.Color.Black);
 
 
-			if (items == Configuration.TopItems.Battery)
+			if (topItem == Configuration.TopItems.Battery)
 			{
 				int width = 48;
 				int height = 22;
@@ -1488,7 +1488,7 @@ namespace HyperTouch
 				Marshal.FinalReleaseComObject(bmFrame);
 				Marshal.FinalReleaseComObject(bmFactory);
 			}
-			if (items == Configuration.TopItems.DateTimeAnalog)
+			if (topItem == Configuration.TopItems.DateTimeAnalog)
 			{
 				Pen p = new Pen(Color.LightGray, 2.5f);
 				string[] hourMinute = text.Split(':');
@@ -1515,11 +1515,11 @@ namespace HyperTouch
 			for (int i = 0; i < lines.Length; i++)
 			{
 				Font fnt = fntClock;
-				if (items == Configuration.TopItems.Time || items == Configuration.TopItems.Time24)
+				if (topItem == Configuration.TopItems.Time || topItem == Configuration.TopItems.Time24)
 				{
 					fnt = new System.Drawing.Font(System.Drawing.FontFamily.GenericSansSerif, 7.0f, FontStyle.Bold);
 				}
-				if (items == Configuration.TopItems.Battery)
+				if (topItem == Configuration.TopItems.Battery)
 				{
 					fnt = new System.Drawing.Font(System.Drawing.FontFamily.GenericSansSerif, 6.0f, FontStyle.Regular);
 				}
@@ -1535,7 +1535,7 @@ namespace HyperTouch
 				}
 				else
 					g.DrawString(lines[i], fnt, brsWhite, (bitmap.Width - sf.Width) / 2, (bitmap.Height - sf.Height * lines.Length) / 2 + i * (sf.Height + 4));
-				switch (items)
+				switch (topItem)
 				{
 					case Configuration.TopItems.Battery:
 					case Configuration.TopItems.Time:
