@@ -244,7 +244,7 @@ namespace HyperTouch
 			return itm;
 		}
 
-		private void sysncConfigRecursive(XmlElement apps, XmlDocument xdoc)
+		private void syncConfigRecursive(XmlElement apps, XmlDocument xdoc)
 		{
 			for (int i = 0; i <= items.max; i++)
 			{
@@ -277,7 +277,7 @@ namespace HyperTouch
 						item parentHolder = items.currentParent;
 						items.currentParent = itm;
 						items.sync();
-                        sysncConfigRecursive(currentApps, xdoc);
+                        syncConfigRecursive(currentApps, xdoc);
                         items.currentParent = parentHolder;
 						items.sync();
                     }
@@ -295,7 +295,7 @@ namespace HyperTouch
 				XmlDocument xdoc = new XmlDocument();
 				XmlElement root = xdoc.CreateElement("Apps");
 				xdoc.AppendChild(root);
-				sysncConfigRecursive(root, xdoc);
+				syncConfigRecursive(root, xdoc);
 				string dir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 				try
 				{
