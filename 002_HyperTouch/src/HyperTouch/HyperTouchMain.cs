@@ -592,7 +592,7 @@ namespace HyperTouch
 			for (int i = 0; i < PPC; i++)
 			{
 				item itm = items.getChildOfParent(i, null);
-				if ((itm != null) && (itm != null) && (itm.name != null) && (itm.name != ""))
+				if ((itm != null) && (itm.name != null) && (itm.name != ""))
 				{
 					int drawX = (itm.index % itemDimensionX) * iconIntervalX + leftMargin + rightContentDrawingOffsetX;
 					int drawY = (itm.index / itemDimensionX) * iconIntervalY + InformationAreaHeight;
