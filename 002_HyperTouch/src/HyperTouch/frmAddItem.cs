@@ -445,13 +445,13 @@ namespace HyperTouch
                 return;
             }
             DirectoryInfo[] children;
-            DirectoryInfo item = null;
+            DirectoryInfo folder = null;
             try
             {
                 children = current.GetDirectories();
                 foreach (DirectoryInfo d in children)
                 {
-                    item = d;
+                    folder = d;
                     DirectoryInfo newdir = new DirectoryInfo(d.FullName);
                     exploreDirectory(newdir);
                 }
@@ -459,8 +459,8 @@ namespace HyperTouch
             catch (Exception e)
             {
                 string name;
-                if (item != null)
-                    name = item.Name + "(" + item.FullName + ")";
+                if (folder != null)
+                    name = folder.Name + "(" + folder.FullName + ")";
                 else
                     name = "null";
                 MessageBox.Show(name + " 탐색중 오류가 발생하였습니다." + "\n" + e.Message);
@@ -566,8 +566,8 @@ namespace HyperTouch
             catch (Exception e)
             {
                 string pname;
-                if (item != null)
-                    pname = item.Name + "(" + item.FullName + ")";
+                if (folder != null)
+                    pname = folder.Name + "(" + folder.FullName + ")";
                 else
                     pname = "null";
                 string name;
