@@ -112,8 +112,7 @@ namespace HyperTouch
         }
         bool FirstTime = true;
         /// <summary>
-        /// Row height in pixels. OnPaint's -90 cutoff and the separator drawn at interval + 90
-        /// assume this value.
+        /// Row height in pixels.
         /// </summary>
         int ItemIntervalY = 90;
 
@@ -310,7 +309,7 @@ namespace HyperTouch
             for (int i = 0; i < programIndex; i++)
             {
                 int interval = i * ItemIntervalY - CurrentY;
-                if (interval <= -90)
+                if (interval <= -ItemIntervalY)
                     continue;
                 if (interval >= 660)
                     continue;
@@ -349,7 +348,7 @@ namespace HyperTouch
                         interval + 27);
                 }
 
-                gTemp.DrawLine(penMain, 0, interval + 90, 480, interval + 90);
+                gTemp.DrawLine(penMain, 0, interval + ItemIntervalY, 480, interval + ItemIntervalY);
             }
             e.Graphics.DrawImage(bmVirtual, 0, 0);
             gTemp.Dispose();
