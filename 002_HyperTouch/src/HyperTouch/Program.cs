@@ -35,17 +35,17 @@ namespace HyperTouch
             RegistryKey reg = Registry.LocalMachine.OpenSubKey("Software\\Microsoft\\Today\\Items\\HyperTouch");
             if (reg == null) return IntPtr.Zero;
 
-            object enabled = reg.GetValue("Enabled");
-            if (enabled == null || (int)enabled == 0)
+            object value = reg.GetValue("Enabled");
+            if (value == null || (int)value == 0)
             {
                 reg.Close();
                 return IntPtr.Zero;
             }
-            enabled = reg.GetValue("NativeHandle");
+            value = reg.GetValue("NativeHandle");
             reg.Close();
-            if (enabled == null) return IntPtr.Zero;
+            if (value == null) return IntPtr.Zero;
 
-            return (IntPtr)(int)enabled;
+            return (IntPtr)(int)value;
         }
     }
 }
