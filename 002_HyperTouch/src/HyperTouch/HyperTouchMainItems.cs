@@ -145,16 +145,16 @@ namespace HyperTouch
             FileInfo flatest = null;
             try
 			{
-				FileInfo[] f1 = current.GetFiles();
-				foreach (FileInfo f2 in f1)
+				FileInfo[] files = current.GetFiles();
+				foreach (FileInfo file in files)
 				{
-					if (f2.Extension.ToLower() != ".lnk" && f2.Extension.ToLower() != ".exe") continue;
-					if ((f2.Attributes & FileAttributes.Hidden) == FileAttributes.Hidden) continue;
-                    flatest = f2;
-					string execPath = "\"" + f2.FullName + "\"";
-					if (f2.Extension.ToLower() == ".lnk")
+					if (file.Extension.ToLower() != ".lnk" && file.Extension.ToLower() != ".exe") continue;
+					if ((file.Attributes & FileAttributes.Hidden) == FileAttributes.Hidden) continue;
+                    flatest = file;
+					string execPath = "\"" + file.FullName + "\"";
+					if (file.Extension.ToLower() == ".lnk")
 					{
-						StringBuilder linkPath = new StringBuilder(f2.FullName);
+						StringBuilder linkPath = new StringBuilder(file.FullName);
 						StringBuilder link = Welritro.ShortcutHelper.GetExeFilePath(linkPath);
 						if (link == null) continue;
 						execPath = link.ToString();
@@ -164,8 +164,8 @@ namespace HyperTouch
                     if (execPath.ToLower() == "\"" + Path.Combine(WorkingDirectory, "hypertouch.exe").ToLower() + "\"")
                         continue;
 
-					string displayName = IconHelper.Utils.GetDisplayName(f2.FullName);
-					setupItem(string.Format("{0}", 0), displayName, f2.FullName, execPath, "", "0", "1");
+					string displayName = IconHelper.Utils.GetDisplayName(file.FullName);
+					setupItem(string.Format("{0}", 0), displayName, file.FullName, execPath, "", "0", "1");
 				}
 			}
 			catch (Exception e)
