@@ -38,7 +38,7 @@ namespace HyperTouch
 
         public class ItemArray
         {
-            List<item> items2 = new List<item>();
+            List<item> pool = new List<item>();
 			Stack<int> stackedPage = new Stack<int>();
 
 			public int max = -1;
@@ -70,15 +70,15 @@ namespace HyperTouch
 
 			public int findIndex(int index)
 			{
-				return items2.FindIndex(delegate(item i) { return (i != null ? (i.parent == currentParent && i.index == index) : false); });
+				return pool.FindIndex(delegate(item i) { return (i != null ? (i.parent == currentParent && i.index == index) : false); });
 			}
 			public int findIndexOfChildOfParent(int index, item parent)
 			{
-				return items2.FindIndex(delegate(item i) { return (i != null ? (i.parent == parent && i.index == index) : false); });
+				return pool.FindIndex(delegate(item i) { return (i != null ? (i.parent == parent && i.index == index) : false); });
 			}
 			public int findIndex(item itm)
 			{
-				return items2.IndexOf(itm);
+				return pool.IndexOf(itm);
 			}
 			public item get(int index)
 			{
@@ -86,7 +86,7 @@ namespace HyperTouch
 				if (i == -1)
 					return null;
 				else
-					return items2[i];
+					return pool[i];
 			}
 			public item getDirect(int index)
 			{
@@ -98,17 +98,17 @@ namespace HyperTouch
 				if (i == -1)
 					return null;
 				else
-					return items2[i];
+					return pool[i];
 			}
 			public item getFromPool(int index)
 			{
-				return items2[index];
+				return pool[index];
 			}
 
 			public int countChildOf(item i)
 			{
 				int n = 0;
-				foreach (item ii in items2)
+				foreach (item ii in pool)
 				{
 					if (ii != null && ii.parent == i)
 						n++;
@@ -118,7 +118,7 @@ namespace HyperTouch
 
 			public int count
 			{
-				get { return items2.Count; }
+				get { return pool.Count; }
 			}
 			public int currentLevelCount
 			{
@@ -139,18 +139,18 @@ namespace HyperTouch
 				itm.parent = parent;
 				if (i == -1)
 				{
-                    items2.Add(itm);
+                    pool.Add(itm);
 				}
 				else
 				{
-					items2[i] = itm;
+					pool[i] = itm;
 				}
 			}
 			public void setDirect(int index, item itm)
 			{
 				itm.index = index;
 				itm.parent = currentParent;
-				items2[index] = itm;
+				pool[index] = itm;
 			}
 			public void create(int index)
 			{
@@ -159,20 +159,20 @@ namespace HyperTouch
 				itm.index = index;
 				if (i == -1)
 				{
-					items2.Add(itm);
+					pool.Add(itm);
 				}
 				else
 				{
-					items2[i] = itm;
+					pool[i] = itm;
 				}
 			}
 			public void clear()
 			{
-                items2.Clear();
+                pool.Clear();
 			}
 			public void disposeItemDirect(int index, bool forced)
 			{
-				disposeItem(items2[index], forced);
+				disposeItem(pool[index], forced);
 			}
 			public void disposeItem(item itm, bool forced)
 			{
@@ -234,14 +234,14 @@ namespace HyperTouch
 			public int removeDirect(int index, bool dispose, bool forced)
 			{
 				int n = 0;
-				item itm = items2[index];
+				item itm = pool[index];
 				disposeItem(itm, forced);
-				items2[index] = null;
+				pool[index] = null;
 				n++;
-				for (int i = 0; i < items2.Count; i++)
+				for (int i = 0; i < pool.Count; i++)
 				{
 					int o = 0;
-					if (items2[i] != null && items2[i].parent == itm)
+					if (pool[i] != null && pool[i].parent == itm)
 						o = removeDirect(i, dispose, forced);
 					n += o;
 				}
@@ -271,10 +271,10 @@ namespace HyperTouch
 			public void sync()
 			{
 				max = -1;
-                List<item> anotherList = new List<item>(items2.FindAll(delegate(item i) { return i != null; }));
-                items2.Clear();
-                items2 = anotherList;
-				items = items2.FindAll(delegate(item i)
+                List<item> anotherList = new List<item>(pool.FindAll(delegate(item i) { return i != null; }));
+                pool.Clear();
+                pool = anotherList;
+				items = pool.FindAll(delegate(item i)
 																{
 																	if (i.parent == currentParent)
 																	{
@@ -592,7 +592,7 @@ namespace HyperTouch
 			for (int i = 0; i < PPC; i++)
 			{
 				item itm = items.getChildOfParent(i, null);
-				if ((itm != null) && (itm != null) && (itm.name != null) && (itm.name != ""))
+				if ((itm != null) && (itm.name != null) && (itm.name != ""))
 				{
 					int drawX = (itm.index % itemDimensionX) * iconIntervalX + leftMargin + rightContentDrawingOffsetX;
 					int drawY = (itm.index / itemDimensionX) * iconIntervalY + InformationAreaHeight;
@@ -831,9 +831,8 @@ namespace HyperTouch
 
 			if (currentRow >= itemDimensionY) currentRow = itemDimensionY - 1;
 			if (currentRow < 0) currentRow = 0;
-			int iii = currentPage;
-			int jjj = (currentRow * itemDimensionX + currentCol);
-			ClickedItemIndex = getProgramIndexFromPgIx(iii, jjj);
+			int ix = (currentRow * itemDimensionX + currentCol);
+			ClickedItemIndex = getProgramIndexFromPgIx(currentPage, ix);
 			ClickedItemParent = items.currentParent;
 			ClickedItem = items.get(ClickedItemIndex);
 
@@ -842,8 +841,8 @@ namespace HyperTouch
 				if (e.Y < RenderingTop)
 				{
 					currentRow = (origY - 13) / iconIntervalY;
-					jjj = (currentRow * itemDimensionX + currentCol);
-					ClickedItemIndex = getProgramIndexFromPgIx(0, jjj);
+					ix = (currentRow * itemDimensionX + currentCol);
+					ClickedItemIndex = getProgramIndexFromPgIx(0, ix);
 					if (items.currentParent == null)
 						ClickedItemIndex -= PPC;
 					ClickedItemParent = null;
@@ -852,8 +851,8 @@ namespace HyperTouch
 				if (e.Y >= RenderingTop + RenderingHeight - 13)
 				{
 					currentRow = (origY - 13 - RenderingHeight) / iconIntervalY;
-					jjj = (currentRow * itemDimensionX + currentCol);
-					ClickedItemIndex = getProgramIndexFromPgIx(0, jjj);
+					ix = (currentRow * itemDimensionX + currentCol);
+					ClickedItemIndex = getProgramIndexFromPgIx(0, ix);
 					if (items.currentParent == null)
 						ClickedItemIndex -= PPC;
 					ClickedItemParent = null;
@@ -939,11 +938,11 @@ namespace HyperTouch
 				}
 				int lp = getLastPage();
 				int iconWidth = 25;
-				if ((lp * iconWidth) > PageIconWidth) iconWidth = (int)((PageIconWidth / lp));
-				int iii = ((e.X - 240 + (lp * iconWidth) / 2) / iconWidth);
-				if ((iii >= 0) && (iii <= lp))
+				if ((lp * iconWidth) > PageIconWidth) iconWidth = PageIconWidth / lp;
+				int page = ((e.X - 240 + (lp * iconWidth) / 2) / iconWidth);
+				if ((page >= 0) && (page <= lp))
 				{
-					gotoPage(iii);
+					gotoPage(page);
 				}
 				return;
 			}
@@ -1240,8 +1239,7 @@ namespace HyperTouch
 		/// </summary>
 		private int getMissedCallCount()
 		{
-			int val = Microsoft.WindowsMobile.Status.SystemState.PhoneMissedCalls;
-			return val;
+			return Microsoft.WindowsMobile.Status.SystemState.PhoneMissedCalls;
 		}
 		/// <summary>
 		/// get count of unread sms
@@ -1308,7 +1306,6 @@ namespace HyperTouch
 				if (regKey.GetValue("OIDs") != null)
 				{
 					oids = (byte[])regKey.GetValue("OIDs");
-					int size = oids.Length;
 				}
 				regKey.Close();
 			}
@@ -1444,7 +1441,7 @@ namespace HyperTouch
 			_InformationUpdated = true;
 		}
 		enum Side { Left = 0, Right = 1 }
-		void DrawItem(string text, Side side, Configuration.TopItems items)
+		void DrawItem(string text, Side side, Configuration.TopItems topItem)
 		{
 			Bitmap bitmap = (side == Side.Left) ? bmLeftText : bmRightText;
 			Graphics g = Graphics.FromImage(bitmap);
@@ -1454,7 +1451,7 @@ namespace HyperTouch
 				g.Clear(System.Drawing.Color.Black);
 
 
-			if (items == Configuration.TopItems.Battery)
+			if (topItem == Configuration.TopItems.Battery)
 			{
 				int width = 48;
 				int height = 22;
@@ -1491,7 +1488,7 @@ namespace HyperTouch
 				Marshal.FinalReleaseComObject(bmFrame);
 				Marshal.FinalReleaseComObject(bmFactory);
 			}
-			if (items == Configuration.TopItems.DateTimeAnalog)
+			if (topItem == Configuration.TopItems.DateTimeAnalog)
 			{
 				Pen p = new Pen(Color.LightGray, 2.5f);
 				string[] hourMinute = text.Split(':');
@@ -1518,11 +1515,11 @@ namespace HyperTouch
 			for (int i = 0; i < lines.Length; i++)
 			{
 				Font fnt = fntClock;
-				if (items == Configuration.TopItems.Time || items == Configuration.TopItems.Time24)
+				if (topItem == Configuration.TopItems.Time || topItem == Configuration.TopItems.Time24)
 				{
 					fnt = new System.Drawing.Font(System.Drawing.FontFamily.GenericSansSerif, 7.0f, FontStyle.Bold);
 				}
-				if (items == Configuration.TopItems.Battery)
+				if (topItem == Configuration.TopItems.Battery)
 				{
 					fnt = new System.Drawing.Font(System.Drawing.FontFamily.GenericSansSerif, 6.0f, FontStyle.Regular);
 				}
@@ -1538,7 +1535,7 @@ namespace HyperTouch
 				}
 				else
 					g.DrawString(lines[i], fnt, brsWhite, (bitmap.Width - sf.Width) / 2, (bitmap.Height - sf.Height * lines.Length) / 2 + i * (sf.Height + 4));
-				switch (items)
+				switch (topItem)
 				{
 					case Configuration.TopItems.Battery:
 					case Configuration.TopItems.Time:
@@ -1879,21 +1876,20 @@ namespace HyperTouch
 			if ((animating == AnimationType.none) || (animating == AnimationType.scroll))
 			{
 				lock (bmLeftText) SpeedBlit.Helpers.Blit(pixDst, bmLeftText, 15, RenderingTop + (InformationAreaHeight - bmLeftText.Height) / 2);
-				lock (bmRightText) SpeedBlit.Helpers.Blit(pixDst, bmRightText, 480 - 105 - 15, RenderingTop + (InformationAreaHeight - bmRightText.Height) / 2);
+				lock (bmRightText) SpeedBlit.Helpers.Blit(pixDst, bmRightText, rightContentWidth - 105 - 15, RenderingTop + (InformationAreaHeight - bmRightText.Height) / 2);
 				int currentLocation = 0;
 				if (items.currentParent != null)
 				{
 					currentLocation += 15;
 					SizeF sf = v.MeasureString(items.currentParent.shortenName + " 닫기▼", fntClock);
-					v.DrawString(items.currentParent.shortenName + " 닫기▼", fntClock, brsBlack, (480 - sf.Width) / 2, RenderingTop + 20);
-					v.DrawString(items.currentParent.shortenName + " 닫기▼", fntClock, brsWhite, (480 - sf.Width) / 2 - 1, RenderingTop + 19);
+					v.DrawString(items.currentParent.shortenName + " 닫기▼", fntClock, brsBlack, (rightContentWidth - sf.Width) / 2, RenderingTop + 20);
+					v.DrawString(items.currentParent.shortenName + " 닫기▼", fntClock, brsWhite, (rightContentWidth - sf.Width) / 2 - 1, RenderingTop + 19);
 				}
 				int lp = getLastPage();
 				int iconWidth = 25;
-				if ((lp * iconWidth) > PageIconWidth) iconWidth = (int)((PageIconWidth / lp));
+				if ((lp * iconWidth) > PageIconWidth) iconWidth = PageIconWidth / lp;
 				for (int i = 0; i <= lp; i++)
 				{
-					Rectangle r = new Rectangle(((480 - (lp * iconWidth)) / 2) + (i * iconWidth) - 5, (InformationAreaHeight - 10) / 2, 10, 10);
 					if (i == currentPage)
 					{
 						SpeedBlit.Helpers.Blit(pixDst, bmWhiteCircle, ((rightContentWidth - (lp * iconWidth)) / 2) + (i * iconWidth) - (bmWhiteCircle.Width / 2), RenderingTop + ((InformationAreaHeight - bmWhiteCircle.Height) / 2) + currentLocation);
@@ -2115,8 +2111,7 @@ namespace HyperTouch
 			setupAllItemXY();
 			if (currentPage > getLastPage())
 			{
-				int pg = getLastPage();
-				gotoPage(pg);
+				gotoPage(getLastPage());
 			}
 			if (hWndNative != IntPtr.Zero)
 			{

@@ -14,13 +14,13 @@ namespace HyperTouch
     {
 		public void loadItemsRecursive(XmlNode app, ref bool Error)
 		{
-			int iii = 0;
+			int programIndex = 0;
 			do
 			{
 				try
 				{
-					int pg = getPgFromProgramIndex(iii);
-					int ix = getIxFromProgramIndex(iii);
+					int pg = getPgFromProgramIndex(programIndex);
+					int ix = getIxFromProgramIndex(programIndex);
 					XmlNode typeNode = app.Attributes.GetNamedItem("Type");
 					XmlNode imageNode = app.Attributes.GetNamedItem("Image");
 					XmlNode rgbNode = app.Attributes.GetNamedItem("RGB");
@@ -39,7 +39,7 @@ namespace HyperTouch
 						app.Attributes.GetNamedItem("Removable").Value.Trim() == "1",
 						items.currentParent
 					);
-					iii++;
+					programIndex++;
 					if (app.ChildNodes.Count > 0)
 					{
                         if (itm.type != ItemType.folder)
@@ -145,16 +145,16 @@ namespace HyperTouch
             FileInfo flatest = null;
             try
 			{
-				FileInfo[] f1 = current.GetFiles();
-				foreach (FileInfo f2 in f1)
+				FileInfo[] files = current.GetFiles();
+				foreach (FileInfo file in files)
 				{
-					if (f2.Extension.ToLower() != ".lnk" && f2.Extension.ToLower() != ".exe") continue;
-					if ((f2.Attributes & FileAttributes.Hidden) == FileAttributes.Hidden) continue;
-                    flatest = f2;
-					string execPath = "\"" + f2.FullName + "\"";
-					if (f2.Extension.ToLower() == ".lnk")
+					if (file.Extension.ToLower() != ".lnk" && file.Extension.ToLower() != ".exe") continue;
+					if ((file.Attributes & FileAttributes.Hidden) == FileAttributes.Hidden) continue;
+                    flatest = file;
+					string execPath = "\"" + file.FullName + "\"";
+					if (file.Extension.ToLower() == ".lnk")
 					{
-						StringBuilder linkPath = new StringBuilder(f2.FullName);
+						StringBuilder linkPath = new StringBuilder(file.FullName);
 						StringBuilder link = Welritro.ShortcutHelper.GetExeFilePath(linkPath);
 						if (link == null) continue;
 						execPath = link.ToString();
@@ -164,8 +164,8 @@ namespace HyperTouch
                     if (execPath.ToLower() == "\"" + Path.Combine(WorkingDirectory, "hypertouch.exe").ToLower() + "\"")
                         continue;
 
-					string displayName = IconHelper.Utils.GetDisplayName(f2.FullName);
-					setupItem(string.Format("{0}", 0), displayName, f2.FullName, execPath, "", "0", "1");
+					string displayName = IconHelper.Utils.GetDisplayName(file.FullName);
+					setupItem(string.Format("{0}", 0), displayName, file.FullName, execPath, "", "0", "1");
 				}
 			}
 			catch (Exception e)
@@ -193,8 +193,6 @@ namespace HyperTouch
 
 		public void makeItems()
 		{
-			string dir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-			XmlDocument xdoc = new XmlDocument();
 			setupItem("3", "Options", "hypertouch", "1", "", "0", "1");
             exploreDirectory(new DirectoryInfo(WorkingDirectory));
             exploreDirectory(new DirectoryInfo(StartMenuDirectory));
@@ -246,7 +244,7 @@ namespace HyperTouch
 			return itm;
 		}
 
-		private void sysncConfigRecursive(XmlElement apps, XmlDocument xdoc)
+		private void syncConfigRecursive(XmlElement apps, XmlDocument xdoc)
 		{
 			for (int i = 0; i <= items.max; i++)
 			{
@@ -279,7 +277,7 @@ namespace HyperTouch
 						item parentHolder = items.currentParent;
 						items.currentParent = itm;
 						items.sync();
-                        sysncConfigRecursive(currentApps, xdoc);
+                        syncConfigRecursive(currentApps, xdoc);
                         items.currentParent = parentHolder;
 						items.sync();
                     }
@@ -297,7 +295,7 @@ namespace HyperTouch
 				XmlDocument xdoc = new XmlDocument();
 				XmlElement root = xdoc.CreateElement("Apps");
 				xdoc.AppendChild(root);
-				sysncConfigRecursive(root, xdoc);
+				syncConfigRecursive(root, xdoc);
 				string dir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 				try
 				{
