@@ -1266,7 +1266,6 @@ namespace HyperTouch
         /// </summary>
         private void AddItem(ItemType type)
         {
-            HyperTouchMain f = (HyperTouchMain)this.Parent;
             int origCount = p.ProgramCount;
             p.showItemDialog(type);
             if (p.ProgramCount > origCount)
